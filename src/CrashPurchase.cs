@@ -1,6 +1,5 @@
 using BeltaFen.App;
 using UnityEngine;
-using UnityEngine.Networking;
 
 
 public class CrashPurchase : MonoBehaviour

@@ -1,7 +1,7 @@
 using BeltaFen.App;
 using BeltaFen.App.Game;
 using BeltaFen.App.Game.Props;
-using BeltaFen.GUI.Game;
+using BeltaFen.GUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -125,16 +125,16 @@ public class DebugMode : MonoBehaviour
     void ReadMainMenu()
     {
         _txt = string.Empty;
-        for (var i = 0; i < MainMenu._MainMenu.Count; i++)
+        for (var i = 0; i < Game.MainMenu._MainMenu.Count; i++)
         {
-            _txt += MainMenu._MainMenu[i].Icon + ": " + MainMenu._MainMenu[i].Active.ToString() + "\n";
+            _txt += Game.MainMenu._MainMenu[i].Icon + ": " + Game.MainMenu._MainMenu[i].Active.ToString() + "\n";
         }
 
         // GetActive can return null, so it is checked before Icon is read.
-        if (MainMenu.GetActive() == null)
+        if (Game.MainMenu.GetActive() == null)
             _txt += "MainMenu.GetActive().Icon : null \n";
         else
-            _txt += "MainMenu.GetActive().Icon : " + MainMenu.GetActive().Icon.ToString() + "\n";
+            _txt += "MainMenu.GetActive().Icon : " + Game.MainMenu.GetActive().Icon.ToString() + "\n";
 
         GUIStyle _x = new GUIStyle();
         _x.normal.textColor = Color.white;

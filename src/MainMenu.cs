@@ -3,7 +3,6 @@ using BeltaFen;
 using BeltaFen.App;
 using BeltaFen.GUI;
 using BeltaFen.PlayFab;
-using BeltaFen.PlayFab.AssetBundle;
 using BeltaFen.PlayFab.Auth.Entity;
 using System;
 using System.Collections;

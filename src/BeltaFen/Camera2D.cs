@@ -1,6 +1,6 @@
 using BeltaFen.App;
 using BeltaFen.App.Game.Players.Components;
-using BeltaFen.GUI.Game;
+using BeltaFen.GUI;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -151,7 +151,7 @@ namespace BeltaFen
             if (!EnableManualDrag) { return; }
             if(App.Game.AirSupport.Instance.Flying) { return; }
 
-            if (MainMenu.GetActive() != null) { return; }
+            if (Game.MainMenu.GetActive() != null) { return; }
 
             if (Input.GetMouseButton(0) && EventSystem.current.IsPointerOverGameObject())
             {
@@ -176,7 +176,7 @@ namespace BeltaFen
                 // screen into 20 world units.
                 PanObject.transform.position = Camera.main.ScreenToViewportPoint(Input.mousePosition);
 
-                MainMenu.DeselectAll();
+                Game.MainMenu.DeselectAll();
                 Game.Instance.HideAllIcon();
 
                 // Remembers what was being followed so it can be restored after the drag; the

@@ -7,7 +7,6 @@ using Spine.Unity;
 
 namespace BeltaFen.App
 {
-    using Game = BeltaFen.App.Game;
 
     /// <summary>
     /// Computer-controlled opponent. Each turn it picks one move: shoot, repair the wall, skip a

@@ -1,10 +1,8 @@
 using UnityEngine;
 using DigitalRuby.Tween;
-using Facebook.MiniJSON;
 
 namespace BeltaFen.App
 {
-    using Game = BeltaFen.App.Game;
 
     /// <summary>
     /// Player-controlled character. It handles the GUI indicators, grounding, weapon commands and

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using BeltaFen.App.Game.Players;
-using BeltaFen.App.Game.Data;
 
 namespace BeltaFen.App
 {

@@ -5,7 +5,6 @@ using DigitalRuby.Tween;
 
 namespace BeltaFen.App
 {
-    using Game = BeltaFen.App.Game;
 
     [Serializable]
     public class CharacterTalk

@@ -10,7 +10,8 @@ using DigitalRuby.Tween;
 
 using BeltaFen.App;
 using BeltaFen.App.Game;
-using BeltaFen.App.Human;
+using static BeltaFen.App.Human;
+using Players = BeltaFen.App.Game.Players;
 
 namespace BeltaFen.GUI
 {

@@ -1,12 +1,10 @@
 using DigitalRuby.Tween;
 using BeltaFen.App;
 using BeltaFen.App.Game;
-using BeltaFen.FirebaseDatabase;
 using BeltaFen.PlayFab;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandardAssets.CrossPlatformInput;
 
 namespace BeltaFen.GUI
 {
@@ -58,11 +56,11 @@ namespace BeltaFen.GUI
                 if(next_level == null)
                 {
                     next_level = "Main Menu";
-                    Game.Game.Instance.LoadScene(next_level);
+                    Game.Instance.LoadScene(next_level);
                 }
                 else
                 {
-                    Game.Game.Instance.MapDialog.active = true;
+                    Game.Instance.MapDialog.active = true;
                 }
             }));
 
@@ -189,7 +187,7 @@ namespace BeltaFen.GUI
 
         private void CountTotalScore()
         {
-            var score_after_spent = Game.Game.Instance.LevelScore;
+            var score_after_spent = Game.Instance.LevelScore;
 
             var mexican_extra = MexicanController.Instance.TotalMexicansPassBorder - GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder;
             if (mexican_extra < 0)

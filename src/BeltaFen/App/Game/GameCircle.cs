@@ -4,7 +4,6 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace BeltaFen.App.Game

@@ -83,14 +83,14 @@ namespace BeltaFen.GUI.TutorialSystem
                         GesturesAnimator.gameObject.transform.parent.transform.position = worldToUISpace(Canvas, TaskManager.CurrentTask.Focus.transform.position + TaskManager.CurrentTask.FocusOffet);
                         GesturesAnimator.SetInteger("State", (int)Gestures.CLICK);
 
-                        MainMenu.DisableAllExcept("BAZOOKA");
+                        Game.MainMenu.DisableAllExcept("BAZOOKA");
                     break;
                     case "MOVE SCREEN":
                         Time.timeScale = 1;
                         TutorialAnimator.SetBool("On", false);
                         GesturesAnimator.SetInteger("State", (int)Gestures.SWIPE);
                         GameCircle.Instance.ShowTutorialFlag = false;
-                        MainMenu.DisableAllExcept(string.Empty);
+                        Game.MainMenu.DisableAllExcept(string.Empty);
                         EnableGameClick(true);
                         break;
                     case "AIM":
@@ -119,8 +119,8 @@ namespace BeltaFen.GUI.TutorialSystem
                     case "MOVE SCREEN":
                         TutorialAnimator.SetBool("On", true);
                         GameCircle.Instance.ShowTutorialFlag = true;
-                        MainMenu.UpdateWeaponIconNumbers();
-                        Game.Game.Instance.ShowMainIcons();
+                        Game.MainMenu.UpdateWeaponIconNumbers();
+                        Game.Instance.ShowMainIcons();
                         EnableGameClick(false);
                     break;
                     case "AIR SUPPORT":

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using PlayFab;
 using PlayFab.ClientModels;
-using BeltaFen.Networking.Client;
 using BeltaFen.PlayFab.Leaderboard.Entity;
 
 namespace BeltaFen.PlayFab.Auth.Entity {

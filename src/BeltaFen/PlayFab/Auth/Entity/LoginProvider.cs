@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using PlayFab;
 using PlayFab.ClientModels;
-using BeltaFen.Networking.Client;
 using UnityEngine.Events;
 
 namespace BeltaFen.PlayFab.Auth.Entity {

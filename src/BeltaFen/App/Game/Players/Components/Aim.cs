@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using BeltaFen.App.Data.Storages;
 using Spine.Unity;
 using Random = UnityEngine.Random;
 
@@ -98,7 +97,7 @@ namespace BeltaFen.App.Game.Players.Components
             BeltaFen.GUI.Game.MainMenu.DeselectAll();
             BeltaFen.GUI.Game.MainMenu.DisableAllExcept(String.Empty);
 
-            BeltaFen.GUI.Game.Instance.Animator.SetInteger("Icons", (int)BeltaFen.GUI.Game.MainMenu.IconsType.UNSELECT);
+            BeltaFen.GUI.Game.Instance.Animator.SetInteger("Icons", (int)BeltaFen.GUI.MainMenu.IconsType.UNSELECT);
 
             VirtualAimController.Instance.EnableJoy();
 

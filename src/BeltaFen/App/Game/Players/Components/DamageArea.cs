@@ -1,4 +1,3 @@
-using BeltaFen.App.Data.Storages;
 using BeltaFen.App.Game;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using BeltaFen.App.Data.Storages;
-using BeltaFen.App.Game.Weapons;
 using UnityEngine.EventSystems;
 using Spine.Unity;
 

@@ -1,4 +1,3 @@
-using BeltaFen.App.Data.Storages;
 using UnityEngine;
 using UnityEngine.UI;
 
