@@ -37,7 +37,8 @@ namespace Player
                 {
                     case "quit": return false;
                     case "scene":
-                        if (!Engine.LoadScene(Unquote(rest))) output.WriteLine("unknown scene: " + Unquote(rest));
+                        if (!Scenes.Has(Unquote(rest)) || !Engine.LoadScene(Unquote(rest))) output.WriteLine("unknown scene: " + Unquote(rest));
+                        else Engine.Frame(Dt);   // its first frame, as the Unity player shows it before any input
                         break;
                     case "wait":
                         if (!Nums(rest, 1, out _, out var s)) { output.WriteLine("usage: wait SECONDS"); break; }

@@ -3,7 +3,7 @@
 //
 // Layout (world units, ground top at y = 0): runners start at x = -36 and walk right; the humans stand at
 // x = -20 and -15; the wall's two columns of blocks stand at x = 4 and 5, the next border (layer 18) at x = 10;
-// the CPU stands at x = 20 behind the wall, its WC at x = 26. The plane flies from x = 46 to -46 at y = 14.
+// the barbed wire lies behind the wall at x = 7.5; the CPU stands at x = 20, its WC at x = 26. The plane flies from x = 46 to -46 at y = 14.
 using System;
 using BeltaFen;
 using BeltaFen.App;
@@ -44,7 +44,6 @@ namespace Player
             new[] { RunnerBody, CatapultLayer },
             new[] { RunnerTrigger, Blast, NextBorder, S400Layer },
             new[] { Bullets, 0, S400Layer },
-            new[] { Blast, 0 },
             new[] { NextBorder, DonkeyBody },
             new[] { Crates, Crates },
         };
@@ -140,7 +139,8 @@ namespace Player
             clouds.Add<Clounds>().Speed = 1;
             for (int i = 0; i < 3; i++) Sprite(Obj("Cloud " + (i + 1), clouds, -30 + 28 * i, 17 + 2 * i), 6, 2);
 
-            var wire = Obj("Barbed Wire", null, 1.5f, 0.4f);
+            // Broken by a projectile itself (layer 14), once.
+            var wire = Obj("Barbed Wire", null, 7.5f, 0.4f);
             Sprite(wire, 2, 0.8f);
             Box(wire, 2, 0.8f, trigger: true);
             wire.Add<BarbedWire>();
@@ -159,12 +159,14 @@ namespace Player
             {
                 ID = level.Index,
                 Name = level.SceneName,
-                WindPower = 0.3f,
-                NumberOfMexican = 6,
+                WindDirectionMin = -1,
+                WindDirectionMax = 1,
+                WindPower = 0.5f,
+                NumberOfMexican = 8,
                 TotalNumberOfMexicanWhoPassBorder = 2,
-                PauseBetweenMexicans = 4,
+                PauseBetweenMexicans = 6,
                 MexicanInWave = 3,
-                WavePause = 8,
+                WavePause = 10,
                 StartDelay = 2,
                 LevelArea = new Rect(0, 8, 84, 36),
                 PlayersArea = new Rect(-18, 0, 12, 4),
@@ -327,12 +329,12 @@ namespace Player
             Obj("Counter", block, 0, 0, Border).Add<TextMesh>();
             add(block);
 
-            // A runner walks right (a constant push against linear drag: 2.5 units/s); its trigger child meets
+            // A runner walks right (a constant push against linear drag: 2 units/s); its trigger child meets
             // the borders and blasts, its body only the ground and the catapult.
             var runner = Obj("Mexican", root, 0, 0, RunnerBody);
             var body = Body(runner);
             body.drag = 0.5f;
-            runner.Add<ConstantForce2D>().force = new Vector2(1.25f, 0);
+            runner.Add<ConstantForce2D>().force = new Vector2(1, 0);
             Circle(runner, 0.3f, 0.3f);
             Sprite(runner, 0.5f, 0.6f);
             runner.Add<Mexican>();
@@ -503,7 +505,7 @@ namespace Player
             var info3 = UI("Game Info 3", gui, 800, 480);
             Tmp(UI("Coin", info3), "0");
             UI("CoinEffect", info3, active: false).Add<DisableGameObjectAfter>().disable_after = 1;
-            Btn(gui, "Pause Button", 880, 380, game.Pause);
+            Btn(gui, "Pause Button", 880, 380, game.Pause, "PAUSE");
 
             // Weapon icons: each calls Game.SelectIcon with its WeaponDefine name ("Move" for walking).
             var icons = clips.Icons = UI("Icons Holder", gui, 0, -450, active: false);

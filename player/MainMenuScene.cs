@@ -100,6 +100,7 @@ namespace Player
                 var el = UI("Map " + n, content, 0, -(n - 1) * 600);
                 el.Add<Image>();
                 el.Add<Button>().onClick.AddListener(() => mm.LoadMap(m));
+                UI("Frame", el).Add<Image>();   // MainMenu tints every child of a completed map
                 var marker = UI("Current Level", el, 200, 150, active: false);
                 marker.Add<Image>();
                 Tmp(UI("Text", marker), "");

@@ -10,6 +10,7 @@ namespace Player
         {
             Engine.SceneBuilder = Scenes.Build;
             Engine.LoadScene("Main Menu");
+            Engine.Frame(1f / 60f);   // the first frame (Start) runs before any input, as in Unity
             Commands.Run(Console.In, Console.Out);
         }
     }

@@ -8,14 +8,22 @@ namespace Player
         public static bool Build(string name)
         {
             if (name == "Main Menu") { MainMenuScene.Build(); return true; }
-            // TODO(H7): replace with `{ TutorialScene.Build(); return true; }` once player/TutorialScene.cs exists.
+            // TODO(H7): replace with `{ TutorialScene.Build(); return true; }` once player/TutorialScene.cs exists (and in Has).
             if (name == "Tutorial") return false;
+            var level = Level(name);
+            if (level == null) return false;
+            LevelScene.Build(level);
+            return true;
+        }
+
+        // Whether Build knows the name (the `scene` command checks first, so an unknown name keeps the scene).
+        public static bool Has(string name) => name == "Main Menu" || Level(name) != null;
+
+        static LevelDBStruct Level(string name)
+        {
             for (int i = 1; i <= 18; i++)
-            {
-                var level = LevelDB.GetLevel(i);
-                if (level != null && level.SceneName == name) { LevelScene.Build(level); return true; }
-            }
-            return false;
+                if (LevelDB.GetLevel(i)?.SceneName == name) return LevelDB.GetLevel(i);
+            return null;
         }
     }
 }
