@@ -2,8 +2,9 @@
 // files are not among the sources). One builder for all levels; LevelDB's entry gives Level.ID.
 //
 // Layout (world units, ground top at y = 0): runners start at x = -36 and walk right; the humans stand at
-// x = -20 and -15; the wall's two columns of blocks stand at x = 4 and 5, the next border (layer 18) at x = 10;
-// the barbed wire lies behind the wall at x = 7.5; the CPU stands at x = 20, its WC at x = 26. The plane flies from x = 46 to -46 at y = 14.
+// x = -20 and -15, the catapult's place is x = -8, the S400's x = -11 (raised, under the CPU's shots); the wall's
+// two columns of blocks stand at x = 4 and 5, the barbed wire at 7.5, the next border (layer 18) at x = 10; the
+// CPU stands at x = 20, its WC at x = 26. The plane flies from x = 46 to -46 at y = 14.
 using System;
 using BeltaFen;
 using BeltaFen.App;
@@ -33,13 +34,13 @@ namespace Player
 
         // The project's layer collision matrix: only these pairs meet. Runners' bodies touch only the ground and
         // the catapult, their trigger child meets the borders, blasts and the S400, so they run through the hit
-        // blocks (layer 16) and die on standing ones (layer 11).
+        // blocks (layer 16) and die on standing ones (layer 11). The donkey is stopped by standing blocks only.
         static readonly int[][] Meets =
         {
             new[] { Ground, Humans, Border, RunnerBody, Bullets, HitBlock, Chains, Crates, DonkeyBody },
             new[] { Cpu, Bullets, Blast, Chains },
             new[] { Humans, Humans, Border, Bullets, Blast, HitBlock, Chains, Crates },
-            new[] { Border, Border, RunnerTrigger, Bullets, Blast, HitBlock, Chains },
+            new[] { Border, Border, RunnerTrigger, Bullets, Blast, HitBlock, Chains, DonkeyBody },
             new[] { HitBlock, HitBlock, Bullets, Blast, Chains },
             new[] { RunnerBody, CatapultLayer },
             new[] { RunnerTrigger, Blast, NextBorder, S400Layer },
@@ -177,7 +178,7 @@ namespace Player
             gc.Settings = new GameSettingsStruct { Start_Delay = 3, Team_1_Play_First = true, AudioMixer = new AudioMixer() };
 
             Obj("Catapult Position", go, -8, 0);
-            var s = Obj("S400", Obj("S400 Position", go, -24, 2.5f), 0, 0, S400Layer, active: false);
+            var s = Obj("S400", Obj("S400 Position", go, -11, 2.5f), 0, 0, S400Layer, active: false);
             s.Add<AudioSource>();
             s.Add<Animator>().AddClipEvent("Destroy", 0.5f, "Destroy");
             Box(s, 1.5f, 1.2f, 0.6f, true);
@@ -286,7 +287,7 @@ namespace Player
             animator.AddClipEvent("Shoot 2", 0.6f, null, "pali");
             go.Add<SkeletonAnimation>();
             go.Add<AudioSource>();
-            var shield = Circle(go, 1.3f, 1.3f, true);
+            Circle(go, 1.3f, 1.3f, true);   // the shield (off during its own turn)
             var cpu = go.Add<CPU>();
             cpu.Name = "Donald";
             cpu.Indestructible = true;
@@ -326,7 +327,7 @@ namespace Player
             Sprite(block, 1, BlockHeight);
             block.Add<Animator>();
             block.Add<Block>();
-            Obj("Counter", block, 0, 0, Border).Add<TextMesh>();
+            Obj("Counter", block).Add<TextMesh>();
             add(block);
 
             // A runner walks right (a constant push against linear drag: 2 units/s); its trigger child meets
@@ -348,7 +349,7 @@ namespace Player
             catapult.Add<AudioSource>();
             catapult.Add<SkeletonAnimation>();
             var animator = catapult.Add<Animator>();
-            animator.AddClipEvent("Shoot", 0.4f, null, "Drop");
+            animator.AddClipEvent("Shoot", 0.05f, null, "Drop");
             animator.AddClipEvent("Destroy", 0.5f, "DestroyEvent");
             animator.AddClipEvent("Destroy", 0.8f, "ReleaseToPoolEvent");
             var c = catapult.Add<Catapult>();
@@ -367,13 +368,13 @@ namespace Player
             db.drag = 0.5f;
             db.constraints = RigidbodyConstraints2D.FreezeRotation;
             donkey.Add<ConstantForce2D>().force = new Vector2(3, 0);
-            Box(donkey, 1.4f, 1.2f, 0.6f);
-            Sprite(donkey, 1.4f, 1.2f);
+            Box(donkey, 1.4f, 1, 0.5f);
+            Sprite(donkey, 1.4f, 1);
             donkey.Add<AudioSource>();
             donkey.Add<SkeletonAnimation>();
             donkey.Add<Animator>().AddClipEvent("Hit Wall", 0.5f, null, "kick on wall");
             donkey.Add<MadDonkey>();
-            Box(Obj("Trigger", donkey, 0, 0, RunnerTrigger), 1.4f, 1, 0.6f, true);
+            Box(Obj("Trigger", donkey, 0, 0, RunnerTrigger), 1.5f, 1, 0.5f, true);
             Circle(Obj("Damage Area", donkey, 0.9f, 0.6f, Blast, "Weapon Donkey", false), 1.3f, trigger: true);
             add(donkey);
 

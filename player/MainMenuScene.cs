@@ -37,6 +37,8 @@ namespace Player
             var auth = Obj("AuthManager").Add<AuthManager>();
             auth.Settings.AutoLogin = true;
             auth.Settings.LoginProvider.Anonymous = true;
+            auth.Settings.LinkAccont.Facebook = true;   // the Facebook link is on: the silent link update runs at login
+            Obj("Purchaser").Add<CompleteProject.Purchaser>();
             var debug = Obj("Debug");
             debug.Add<DebugMode>();
             debug.Add<DebugModeShop>();

@@ -135,6 +135,9 @@ public class MainMenu : MonoBehaviour
         OnMusicChange();
         OnSoundChange();
 
+        // Logged in before this menu was loaded (AuthManager survives scene loads).
+        ScoreBtn.interactable = AuthManager.Instance.IsLogged;
+
         AuthManager.Instance.Events.Add(AuthManagerEventsEnum.USER_IS_LOGGED, () =>
         {
             ScoreBtn.interactable = true;

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (Unity is not on this machine): loads are queued and applied by
-// Engine at the end of the current frame, through the player's scene builder.
+// Engine at the end of the current frame (an async load two frames later, after reporting progress 0.45 and 0.9),
+// through the player's scene builder.
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }

@@ -111,7 +111,10 @@ namespace UnityEngine
                 guiLabels = guiDrawing; guiDrawing = null; clickLabel = null;
                 foreach (var go in toDestroy.ToArray()) DestroyNow(go);
                 toDestroy.Clear();
-                if (pendingScene != null)
+                // As in Unity, an async load takes frames: progress 0.45, then 0.9 (loaded, awaiting activation), then it activates.
+                if (pendingScene != null && loadOps.Any(op => op.progress < 0.9f))
+                    foreach (var op in loadOps) op.progress = Math.Min(0.9f, op.progress + 0.45f);
+                else if (pendingScene != null)
                 {
                     string s = pendingScene; pendingScene = null;
                     var ops = loadOps.ToArray(); loadOps.Clear();

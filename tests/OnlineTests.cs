@@ -1,0 +1,161 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using BeltaFen.App;
+using BeltaFen.PlayFab;
+using Facebook.Unity;
+using PlayFab;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Online and store jobs in the main menu: login (29), score button and leaderboard panel (5), Facebook
+    /// toggle (6), leaderboard submit and queue (30), coin packs (7).
+    /// </summary>
+    public class OnlineTests
+    {
+        const string FacebookToggle = "Canvas/Settings Dialog/Facebook";
+
+        public OnlineTests()
+        {
+            PlayFabClientAPI.ForgetAllCredentials();
+            FB.LogOut();
+        }
+
+        // The PlayFab stand-in's server state, read and reset through its private fields (it has no
+        // members for this, and the game needs none): a device it has not seen, the logged account's statistic.
+        static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
+
+        static void DeviceUnknownToTheServer() =>
+            ((IDictionary)typeof(PlayFabClientAPI).GetField("byDevice", Private).GetValue(null)).Clear();
+
+        static int? ServerStatistic(string name)
+        {
+            var account = typeof(PlayFabClientAPI).GetField("current", Private).GetValue(null);
+            var stats = (Dictionary<string, int>)account.GetType().GetField("Statistics").GetValue(account);
+            return stats.TryGetValue(name, out var v) ? v : null;
+        }
+
+        static List<string> RecordLoginEvents()
+        {
+            var events = new List<string>();
+            AuthManager.Instance.Events.Add(AuthManagerEventsEnum.NEW_USER_IS_CREATED, () => events.Add("new user"));
+            AuthManager.Instance.Events.Add(AuthManagerEventsEnum.USER_IS_LOGGED, () => events.Add("logged as " + UserProfile.DisplayName));
+            return events;
+        }
+
+        [Fact]
+        public void Job29_ANewAccountIsNamedNewPlayerBeforeTheLoginCompletes()
+        {
+            DeviceUnknownToTheServer();
+            UserProfile.DisplayName = null;
+            PlayerRun.Start("Main Menu");
+            var events = RecordLoginEvents();
+
+            PlayerRun.Do("wait 0.1");
+
+            Assert.Equal(new[] { "new user", "logged as New Player" }, events);
+            Assert.True(AuthManager.Instance.IsLogged);
+        }
+
+        [Fact]
+        public void AnExistingAccountTakesItsNameFromTheLoginProfileAndIsNotCreatedAgain()
+        {
+            PlayerRun.Start("Main Menu");
+            PlayerRun.Do("wait 0.1");
+            UserProfile.DisplayName = null;
+
+            PlayerRun.Restart("Main Menu");
+            var events = RecordLoginEvents();
+            PlayerRun.Do("wait 0.1");
+
+            Assert.Equal(new[] { "logged as New Player" }, events);
+        }
+
+        [Fact]
+        public void Job5_ScoreButtonIsEnabledOnceLoggedInAndOpensAndClosesTheLeaderboard()
+        {
+            PlayerRun.Start("Main Menu");
+            Assert.Contains("Score Button (disabled)", PlayerRun.Do("tree Canvas/Score Button"));
+
+            Assert.DoesNotContain("(disabled)", PlayerRun.Do("wait 0.1", "tree Canvas/Score Button"));
+            Assert.DoesNotContain("(inactive)", PlayerRun.Do("click Canvas/Score Button", "tree Canvas/Leaderboard"));
+            Assert.Contains("Leaderboard (inactive)", PlayerRun.Do("click Canvas/Leaderboard/Close", "tree Canvas/Leaderboard"));
+        }
+
+        [Fact]
+        public void TheScoreButtonIsEnabledInAMenuLoadedAgainAfterLogin()
+        {
+            PlayerRun.Start("Main Menu");
+            PlayerRun.Do("wait 0.1");
+
+            Assert.DoesNotContain("(disabled)", PlayerRun.Do("scene Main Menu", "tree Canvas/Score Button"));
+        }
+
+        [Fact]
+        public void Job6_FacebookToggleLinksAndUnlinksAndIsRememberedAcrossRestarts()
+        {
+            PlayerRun.Start("Main Menu");
+            Assert.Contains("[Toggle on]", PlayerRun.Do("wait 0.1", "click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle));
+            Assert.True(PlayerPrefs.HasKey("link_provider_facebook"));
+
+            FB.LogOut();
+            PlayerRun.Restart("Main Menu");
+            Assert.Contains("[Toggle on]", PlayerRun.Do("tree " + FacebookToggle));
+            PlayerRun.Do("wait 0.1");
+            Assert.True(FB.IsLoggedIn);   // the silent link update at login logged in to Facebook again
+
+            Assert.Contains("[Toggle off]", PlayerRun.Do("click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle));
+            PlayerRun.Restart("Main Menu");
+            Assert.Contains("[Toggle off]", PlayerRun.Do("tree " + FacebookToggle));
+        }
+
+        [Fact]
+        public void AFailedLinkTurnsTheToggleBackOffAndStoresNoLink()
+        {
+            PlayerRun.Start("Main Menu");
+            PlayerRun.Do("wait 0.1", "click Canvas/Settings", "wait 0.1");
+            PlayFabClientAPI.ForgetAllCredentials();   // the session is gone: the link call fails
+
+            var after = PlayerRun.Do("click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle, "tree Canvas/Loader Dialog");
+
+            Assert.Contains("[Toggle off]", after);
+            Assert.Contains("Loader Dialog (inactive)", after);
+            Assert.False(PlayerPrefs.HasKey("link_provider_facebook"));
+        }
+
+        [Fact]
+        public void Job30_AScoreSubmittedBeforeLoginIsAnsweredWithAnErrorAndSentByTheQueueAfterLogin()
+        {
+            PlayerRun.Start("Main Menu");
+            var answers = new List<string>();
+            LeaderboardManager.SubmitScore(1500, r => answers.Add("ok"), e => answers.Add(e.Error.ToString()));
+
+            PlayerRun.Do("wait 0.1");
+            Assert.Equal(new[] { "NotAuthenticated" }, answers);
+            Assert.Equal(1500, ServerStatistic(AuthManager.Instance.Settings.Leaderboard.StatisticName));
+
+            LeaderboardManager.SubmitScore(2500, r => answers.Add("ok"), e => answers.Add(e.Error.ToString()));
+            PlayerRun.Do("wait 0.05");
+            Assert.Equal(new[] { "NotAuthenticated", "ok" }, answers);
+            Assert.Equal(2500, ServerStatistic("Score"));
+        }
+
+        [Fact]
+        public void Job7_ACoinPackAnswersUnpaidAndATestsCompletedPurchaseCreditsCoinsAndConfirms()
+        {
+            PlayerRun.Start("Main Menu");
+            PlayerRun.Do("wait 0.05", "click Canvas/Shop/2000 Coins", "wait 0.05");
+            Assert.Equal(0, DataSlot.Current().Coins);
+
+            CodelessIAPStoreListener.Instance.CompletePurchase("com.lanvolix.donaldsborder.5550coins");
+            PlayerRun.Do("wait 0.05");
+
+            Assert.Equal(5550, DataSlot.Current().Coins);
+            Assert.False(CodelessIAPStoreListener.Instance.IsPending("com.lanvolix.donaldsborder.5550coins"));
+        }
+    }
+}
