@@ -188,8 +188,9 @@ namespace Player
         {
             var go = Find(path);
             if (go == null) { output.WriteLine("no object: " + path); return; }
-            Vector2 a = ToScreen(from), b = ToScreen(to);
-            var ev = Event(a);
+            // Each step's world point becomes a screen point in that frame, so the pointer ends on (X2, Y2)
+            // even when the camera follows or zooms during the drag.
+            var ev = Event(ToScreen(from));
             foreach (var h in Handlers<IPointerDownHandler>(go)) h.OnPointerDown(ev);
             Engine.Frame(Dt);
             foreach (var h in Handlers<IBeginDragHandler>(go)) h.OnBeginDrag(ev);
@@ -197,7 +198,7 @@ namespace Player
             const int steps = 30;
             for (int i = 1; i <= steps; i++)
             {
-                ev.position = Vector2.Lerp(a, b, i / (float)steps);
+                ev.position = ToScreen(Vector2.Lerp(from, to, i / (float)steps));
                 foreach (var h in Handlers<IDragHandler>(go)) h.OnDrag(ev);
                 Engine.Frame(Dt);
             }

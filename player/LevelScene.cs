@@ -27,31 +27,34 @@ namespace Player
     public static class LevelScene
     {
         // Layers as the scripts test them (8 ground, 10 players, 11 border = wall blocks, 14 projectiles,
-        // 15 blast areas, 16 hit blocks, 17 cluster chains, 18 next border, 31 S400); the others are the scene's.
+        // 15 blast areas, 16 hit blocks, 17 cluster chains, 18 next border, 25 the S400's rocket:
+        // projectiles explode on it even with a fuse, 31 S400); the others are the scene's.
         public const int Ground = 8, Cpu = 9, Humans = 10, Border = 11, RunnerBody = 12, RunnerTrigger = 13,
             Bullets = 14, Blast = 15, HitBlock = 16, Chains = 17, NextBorder = 18, CatapultLayer = 19, Crates = 20,
-            DonkeyBody = 21, S400Layer = 31;
+            DonkeyBody = 21, Rocket = 25, S400Layer = 31;
 
         // The project's layer collision matrix: only these pairs meet. Runners' bodies touch only the ground and
         // the catapult, their trigger child meets the borders, blasts and the S400, so they run through the hit
-        // blocks (layer 16) and die on standing ones (layer 11). The donkey is stopped by standing blocks only.
+        // blocks (layer 16) and die on standing ones (layer 11). The donkey is stopped by standing blocks only. Blasts
+        // meet standing blocks only, so a block already counting down is not queued a second time.
         static readonly int[][] Meets =
         {
             new[] { Ground, Humans, Border, RunnerBody, Bullets, HitBlock, Chains, Crates, DonkeyBody },
             new[] { Cpu, Bullets, Blast, Chains },
             new[] { Humans, Humans, Border, Bullets, Blast, HitBlock, Chains, Crates },
             new[] { Border, Border, RunnerTrigger, Bullets, Blast, HitBlock, Chains, DonkeyBody },
-            new[] { HitBlock, HitBlock, Bullets, Blast, Chains },
+            new[] { HitBlock, HitBlock, Bullets, Chains },
             new[] { RunnerBody, CatapultLayer },
             new[] { RunnerTrigger, Blast, NextBorder, S400Layer },
             new[] { Bullets, 0, S400Layer },
+            new[] { Rocket, Bullets },
             new[] { NextBorder, DonkeyBody },
             new[] { Crates, Crates },
         };
 
         public static void SetLayerCollisions()
         {
-            int[] all = { 0, Ground, Cpu, Humans, Border, RunnerBody, RunnerTrigger, Bullets, Blast, HitBlock, Chains, NextBorder, CatapultLayer, Crates, DonkeyBody, S400Layer };
+            int[] all = { 0, Ground, Cpu, Humans, Border, RunnerBody, RunnerTrigger, Bullets, Blast, HitBlock, Chains, NextBorder, CatapultLayer, Crates, DonkeyBody, Rocket, S400Layer };
             foreach (int a in all) foreach (int b in all) Physics2D.IgnoreLayerCollision(a, b, true);
             foreach (var row in Meets) for (int i = 1; i < row.Length; i++) Physics2D.IgnoreLayerCollision(row[0], row[i], false);
         }
@@ -125,7 +128,8 @@ namespace Player
 
             var team1 = Obj("Team 1");
             HumanPlayer(team1, "Player 1", "Pedro", -20);
-            HumanPlayer(team1, "Player 2", "Maria", -15);
+            // The tutorial has one human: its Aim is the last one made, the Aim.Instance that Tutorial listens to.
+            if (!tutorial) HumanPlayer(team1, "Player 2", "Maria", -15);
             Trump(Obj("Team 2", null, 20, 0));
 
             var vac = Obj("Virtual Aim Controller");
@@ -186,8 +190,8 @@ namespace Player
             s400.MaxUse = 3;
             s400.RootWidth = 40;
             s400.DetectionSensitivity = 9;
-            s400.RocketSpeed = 20;
-            var rocket = Obj("Rocket", s, -0.14f, 1.3f, S400Layer, active: false);
+            s400.RocketSpeed = 40;
+            var rocket = Obj("Rocket", s, -0.14f, 1.3f, Rocket, active: false);
             Sprite(rocket, 0.2f, 0.8f);
             Circle(rocket, 0.3f, trigger: true);
             rocket.Add<S400Rocket>().S400 = s400;

@@ -8,8 +8,7 @@ namespace Player
         public static bool Build(string name)
         {
             if (name == "Main Menu") { MainMenuScene.Build(); return true; }
-            // TODO(H7): replace with `{ TutorialScene.Build(); return true; }` once player/TutorialScene.cs exists (and in Has).
-            if (name == "Tutorial") return false;
+            if (name == "Tutorial") { TutorialScene.Build(); return true; }
             var level = Level(name);
             if (level == null) return false;
             LevelScene.Build(level);
@@ -17,7 +16,7 @@ namespace Player
         }
 
         // Whether Build knows the name (the `scene` command checks first, so an unknown name keeps the scene).
-        public static bool Has(string name) => name == "Main Menu" || Level(name) != null;
+        public static bool Has(string name) => name == "Main Menu" || name == "Tutorial" || Level(name) != null;
 
         static LevelDBStruct Level(string name)
         {

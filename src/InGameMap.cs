@@ -60,7 +60,7 @@ public class InGameMap : MonoBehaviour
                 if ((_active_level = LevelDB.LevelIsOnMap(_map, CurrentLevel)) != null)
                 {
                     MapElements.transform.GetChild(i).Find("Current Level").gameObject.active = true;
-                    MapElements.transform.GetChild(i).Find("Current Level").Find("Text").GetComponent<TextMeshProUGUI>().text = _active_level.SubLevel.ToString();
+                    MapElements.transform.GetChild(i).Find("Current Level").Find("Text").GetComponent<TextMeshProUGUI>().text = _active_level.Index.ToString();
                     ActiveMap = MapElements.transform.GetChild(i).gameObject;
                     ActiveMapEffect = ActiveMap.transform.Find("Firework").gameObject;
                     ActiveMapCurrentPointer = ActiveMap.transform.Find("Current Level").gameObject;
