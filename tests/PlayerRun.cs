@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Player;
 using UnityEngine;
 
@@ -15,6 +16,8 @@ namespace Game.Tests
         public static void Start(string scene)
         {
             PrefsFile = Path.Combine(Path.GetTempPath(), "player-tests-" + Path.GetRandomFileName() + ".json");
+            // Unity seeds its Random anew on each start; a test starts from one seed, so it plays the same each run.
+            typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
             Restart(scene);
         }
 

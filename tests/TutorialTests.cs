@@ -1,3 +1,4 @@
+using BeltaFen.App;
 using BeltaFen.App.Game;
 using BeltaFen.GUI.TutorialSystem;
 using Player;
@@ -23,13 +24,16 @@ namespace Game.Tests
             PlayerRun.Start("Main Menu");
             PlayerRun.Do("wait 0.02", "click Canvas/Play", "wait 0.02", "click " + Maps + "/Map 1", "wait 0.05");
             Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
-            AirSupport.Instance.Chance = -1;   // no plane between the turns
+            // Independent of chance: no plane between the turns, and Trump's answer (at times a cluster bomb that
+            // takes all of the lone fighter's health) does not end the round.
+            AirSupport.Instance.Chance = -1;
+            Commands.Find("Team 1/Player 1").GetComponent<Human>().Indestructible = true;
 
             var typing = PlayerRun.Do("wait 0.3", "show");
             var said = PlayerRun.Do("wait 1", "show");
             var bazooka = PlayerRun.Do("click Tutorial/Panel", "wait 1", "click Tutorial/Panel", "wait 1", "show");
             // The drag's begin finishes SELECT BAZOOKA; the shot, the CPU's turn and the human's again follow.
-            var pan = PlayerRun.Do("click GUI/Icons Holder/Bazooka", Fire, "wait 12", "show");
+            var pan = PlayerRun.Do("click GUI/Icons Holder/Bazooka", Fire, "wait 14", "show");
             var panned = PlayerRun.Do("mouse down -20 2", "mouse move -10 2", "mouse up 0 2", "wait 3", "show");
             var aimed = PlayerRun.Do("click Tutorial/Panel", "wait 1", "click GUI/Icons Holder/Bazooka", Fire, "wait 5", "show");
             var end = PlayerRun.Do("click Tutorial/Panel", "wait 1", "show", "tree Mexican");
