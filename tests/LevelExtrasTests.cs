@@ -324,25 +324,32 @@ namespace Game.Tests
         // --- 19: coins ---
 
         [Fact]
-        public void Job19_ACoinFromAHitOnDonaldPopsUpFadesThenIsCreditedToTheHudAndTheSavedSlot()
+        public void Job19_ACoinPopsUpFadesOverItsLifeThenCountsInTheHudAndTheSavedSlot()
         {
             Level();
             Do("wait 3.1", "click GUI/Icons Holder/Peach", "drag " + P1Aim + " -20 1 -21.9 -0.9");
             WaitFor(() => InPlay("Bullet Peach").Length == 0, 3);
-            Assert.InRange(InPlay("Hit ").Single().transform.position.x, 18.5f, 21.5f);   // it hit Donald
+            var donald = Commands.Find("Team 2/Donald").transform;
+            Assert.Equal(donald.position.x, InPlay("Hit ").Single().transform.position.x, 1.5);   // the peach hit Donald
+            int dropped = Engine.Roots.Count(r => r.name == "Coin");   // a third of his trigger contacts drop one
+            Do("wait 1");
+            Assert.Equal(dropped, DataSlot.Current().Coins);
 
-            // A third of Donald's trigger contacts drop a coin: the test reads how many did.
-            var coins = Engine.Roots.Where(r => r.name == "Coin").ToList();
-            Assert.All(coins, c => Assert.True(c.activeSelf && c.transform.position.y > 0.15f));   // popped up from his feet
+            // One more, dropped at his feet as his hit does it.
+            var coin = ObjectPoolManager.Instance.Acquire("Coin", donald.position, Quaternion.identity);
+            var sprite = coin.GetComponent<SpriteRenderer>();
+            Do("wait 0.2");
+            Assert.True(coin.transform.position.y > donald.position.y + 0.15f);   // popped up
+            Assert.InRange(sprite.color.a, 0.7f, 0.8f);                           // fading over Life (0.8 s)
             Do("wait 0.4");
-            Assert.All(coins, c => Assert.InRange(c.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f));
-            Assert.Equal(0, DataSlot.Current().Coins);
+            Assert.InRange(sprite.color.a, 0.2f, 0.3f);
+            Assert.Equal(dropped, DataSlot.Current().Coins);
 
-            var credited = Do("wait 0.5", "show");
-            Assert.All(coins, c => Assert.False(c.activeSelf));
-            Assert.Contains("GUI/Game Info 3/Coin: " + coins.Count + "\n", credited);
+            var counted = Do("wait 0.3", "show");
+            Assert.False(coin.activeSelf);
+            Assert.Contains("GUI/Game Info 3/Coin: " + (dropped + 1) + "\n", counted);
             PlayerRun.Restart("Level 1-0");
-            Assert.Contains("GUI/Game Info 3/Coin: " + coins.Count + "\n", Do("wait 0.1", "show"));
+            Assert.Contains("GUI/Game Info 3/Coin: " + (dropped + 1) + "\n", Do("wait 0.1", "show"));
         }
 
         // --- 20: camera ---
