@@ -570,13 +570,7 @@ namespace Player
 
             // The in-game map: "Map 1".."Map 6", each with its path images, level marker and firework.
             var map = UI("Map GUI", gui, active: false);
-            var view = UI("Scroll View", map);
-            var viewport = UI("Viewport", view);
-            var content = UI("Content", viewport);
-            var scroll = view.Add<ScrollRect>();
-            scroll.viewport = viewport.GetComponent<RectTransform>();
-            scroll.content = content.GetComponent<RectTransform>();
-            scroll.horizontal = false;
+            var content = ScrollView(map).content.gameObject;
             var elements = UI("Map Element", content);
             for (int n = 1; n <= 6; n++)
             {
@@ -628,28 +622,5 @@ namespace Player
 
         static void Tmp3D(GameObject go, string text) => go.Add<TextMeshPro>().text = text;
 
-        internal static GameObject UI(string name, GameObject parent, float x = 0, float y = 0, bool active = true)
-        {
-            var go = Obj(name, parent, x, y, 5, active: active);
-            go.Add<RectTransform>();
-            return go;
-        }
-
-        internal static TextMeshProUGUI Tmp(GameObject go, string text)
-        {
-            var t = go.Add<TextMeshProUGUI>();
-            t.text = text;
-            return t;
-        }
-
-        internal static Button Btn(GameObject parent, string name, float x, float y, UnityEngine.Events.UnityAction onClick, string label = "")
-        {
-            var go = UI(name, parent, x, y);
-            go.Add<Image>();
-            var b = go.Add<Button>();
-            b.onClick.AddListener(onClick);
-            if (label != null) Tmp(UI("Text", go), label == "" ? name : label);
-            return b;
-        }
     }
 }

@@ -87,14 +87,8 @@ namespace Player
 
             // Map dialog: Scroll View/Viewport/Content holds "Map 1".."Map 6", each with its "Current Level" marker.
             var map = clips.Map = UI("Map Dialog", canvas, active: false);
-            var sv = UI("Scroll View", map);
-            var viewport = UI("Viewport", sv);
-            var content = UI("Content", viewport);
-            var scroll = sv.Add<ScrollRect>();
-            scroll.viewport = viewport.GetComponent<RectTransform>();
-            scroll.content = content.GetComponent<RectTransform>();
-            scroll.horizontal = false;
-            mm.ScrollRect = scroll;
+            var scroll = mm.ScrollRect = ScrollView(map);
+            var content = scroll.content.gameObject;
             mm.MapElements = content;
             for (int n = 1; n <= 6; n++)
             {
@@ -124,30 +118,6 @@ namespace Player
             animator.AddClipEvent("State=2", 0.25f, "SettingsOut");
             animator.AddClipEvent("State=3", 0f, "MapIn");
             animator.AddClipEvent("State=4", 0.25f, "MapOut");
-        }
-
-        static GameObject UI(string name, GameObject parent, float x = 0, float y = 0, bool active = true)
-        {
-            var go = Obj(name, parent, x, y, 5, active: active);
-            go.Add<RectTransform>();
-            return go;
-        }
-
-        static TextMeshProUGUI Tmp(GameObject go, string text)
-        {
-            var t = go.Add<TextMeshProUGUI>();
-            t.text = text;
-            return t;
-        }
-
-        static Button Btn(GameObject parent, string name, float x, float y, UnityEngine.Events.UnityAction onClick)
-        {
-            var go = UI(name, parent, x, y);
-            go.Add<Image>();
-            var b = go.Add<Button>();
-            b.onClick.AddListener(onClick);
-            Tmp(UI("Text", go), name);
-            return b;
         }
 
         static Slider Slide(GameObject parent, string name, float y, Action changed)
