@@ -71,6 +71,7 @@ namespace Player
                         }
                     case "show": Show(output); break;
                     case "tree": Tree(Unquote(rest), output); break;
+                    case "where": Where(Unquote(rest), output); break;
                     default: output.WriteLine("unknown command: " + cmd); break;
                 }
             }
@@ -173,10 +174,19 @@ namespace Player
 
         static PointerEventData Event(Vector2 screen) => new PointerEventData(EventSystem.current) { position = screen };
 
-        static void Pointer(string path, bool down, TextWriter output)
+        // Pointer input reaches only an active object, as a touch does.
+        static GameObject Active(string path, TextWriter output)
         {
             var go = Find(path);
-            if (go == null) { output.WriteLine("no object: " + path); return; }
+            if (go == null) output.WriteLine("no object: " + path);
+            else if (!go.activeInHierarchy) { output.WriteLine("not active: " + path); go = null; }
+            return go;
+        }
+
+        static void Pointer(string path, bool down, TextWriter output)
+        {
+            var go = Active(path, output);
+            if (go == null) return;
             var ev = Event(ScreenPoint(go));
             int n = 0;
             if (down) foreach (var h in Handlers<IPointerDownHandler>(go)) { h.OnPointerDown(ev); n++; }
@@ -186,8 +196,8 @@ namespace Player
 
         static void Drag(string path, Vector2 from, Vector2 to, TextWriter output)
         {
-            var go = Find(path);
-            if (go == null) { output.WriteLine("no object: " + path); return; }
+            var go = Active(path, output);
+            if (go == null) return;
             // Each step's world point becomes a screen point in that frame, so the pointer ends on (X2, Y2)
             // even when the camera follows or zooms during the drag.
             var ev = Event(ToScreen(from));
@@ -243,6 +253,13 @@ namespace Player
         }
 
         static string F(float v) => v.ToString("0.##", Inv);
+
+        static void Where(string path, TextWriter output)
+        {
+            var go = Find(path);
+            if (go == null) output.WriteLine("no object: " + path);
+            else output.WriteLine(path + ": " + F(go.transform.position.x) + " " + F(go.transform.position.y));
+        }
 
         // Short notes on what an object is: inactive/disabled, widget state, image and text.
         static string Marks(GameObject go)

@@ -2,7 +2,7 @@
 // files are not among the sources). One builder for all levels; LevelDB's entry gives Level.ID.
 //
 // Layout (world units, ground top at y = 0): runners start at x = -36 and walk right; the humans stand at
-// x = -20 and -15, the catapult's place is x = -8, the S400's x = -11 (raised, under the CPU's shots); the wall's
+// x = -20 and -15, the catapult's place is x = -8, the S400's x = -11 (on the ground, in the runners' path); the wall's
 // two columns of blocks stand at x = 4 and 5, the barbed wire at 7.5, the next border (layer 18) at x = 10; the
 // CPU stands at x = 20, its WC at x = 26. The plane flies from x = 46 to -46 at y = 14.
 using System;
@@ -59,8 +59,8 @@ namespace Player
             foreach (var row in Meets) for (int i = 1; i < row.Length; i++) Physics2D.IgnoreLayerCollision(row[0], row[i], false);
         }
 
-        // Stands in for the HUD Animator's clips: "Icons" 1 shows the weapon icons, 2 the movement arrows with
-        // the moving counter, 3 hides them all.
+        // Stands in for the HUD Animator's clips: "Icons" 1 shows the weapon icons, 2 the movement arrows, 3 hides
+        // them all; the "MovingCounter" bool shows the moving counter.
         public class HudClips : MonoBehaviour
         {
             public GameObject Icons, Movement, MovingCounter;
@@ -71,8 +71,8 @@ namespace Player
             {
                 Icons.SetActive(icons);
                 Movement.SetActive(movement);
-                MovingCounter.SetActive(movement);
             }
+            void Update() => MovingCounter.SetActive(GetComponent<Animator>().GetBool("MovingCounter"));
         }
 
         const int Blocks = 8;               // per column
@@ -182,7 +182,7 @@ namespace Player
             gc.Settings = new GameSettingsStruct { Start_Delay = 3, Team_1_Play_First = true, AudioMixer = new AudioMixer() };
 
             Obj("Catapult Position", go, -8, 0);
-            var s = Obj("S400", Obj("S400 Position", go, -11, 2.5f), 0, 0, S400Layer, active: false);
+            var s = Obj("S400", Obj("S400 Position", go, -11, 0), 0, 0, S400Layer, active: false);
             s.Add<AudioSource>();
             s.Add<Animator>().AddClipEvent("Destroy", 0.5f, "Destroy");
             Box(s, 1.5f, 1.2f, 0.6f, true);
@@ -334,18 +334,7 @@ namespace Player
             Obj("Counter", block).Add<TextMesh>();
             add(block);
 
-            // A runner walks right (a constant push against linear drag: 2 units/s); its trigger child meets
-            // the borders and blasts, its body only the ground and the catapult.
-            var runner = Obj("Mexican", root, 0, 0, RunnerBody);
-            var body = Body(runner);
-            body.drag = 0.5f;
-            runner.Add<ConstantForce2D>().force = new Vector2(1, 0);
-            Circle(runner, 0.3f, 0.3f);
-            Sprite(runner, 0.5f, 0.6f);
-            runner.Add<Mexican>();
-            Sprite(Obj("Shadow", runner, 0, 0, active: false), 0.6f, 0.1f);
-            Circle(Obj("Trigger", runner, 0, 0, RunnerTrigger), 0.22f, 0.3f, true);
-            add(runner);
+            add(Runner(root));
 
             var catapult = Obj("Catapult", root, 0, 0, CatapultLayer);
             Box(catapult, 1.2f, 1, 0.5f, true);
@@ -402,6 +391,22 @@ namespace Player
                 Tmp3D(Obj("No", Obj(item, items, active: false)), "");
             Obj("Health", items, active: false);
             add(crate);
+        }
+
+        // A runner "Mexican" walks right (a constant push against linear drag: 2 units/s); its trigger child meets
+        // the borders and blasts, its body only the ground and the catapult. The tutorial's stands (walks: false).
+        internal static GameObject Runner(GameObject parent, float x = 0, float y = 0, bool walks = true)
+        {
+            var runner = Obj("Mexican", parent, x, y, RunnerBody);
+            var body = Body(runner);
+            body.drag = 0.5f;
+            if (walks) runner.Add<ConstantForce2D>().force = new Vector2(1, 0);
+            Circle(runner, 0.3f, 0.3f);
+            Sprite(runner, 0.5f, 0.6f);
+            runner.Add<Mexican>();
+            Sprite(Obj("Shadow", runner, 0, 0, active: false), 0.6f, 0.1f);
+            Circle(Obj("Trigger", runner, 0, 0, RunnerTrigger), 0.22f, 0.3f, true);
+            return runner;
         }
 
         static GameObject Effect(GameObject root, string name)

@@ -46,6 +46,7 @@ namespace Player
             var canvas = UI("Canvas", null);
             canvas.Add<Canvas>();
             var animator = canvas.Add<Animator>();
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;   // the menu runs after a lost round left timeScale at 0
             var mm = canvas.Add<MainMenu>();
             var clips = canvas.Add<DialogClips>();
             mm.AudioMixer = new AudioMixer();

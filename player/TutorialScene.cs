@@ -25,19 +25,7 @@ namespace Player
             settings.StartDelay = 10000;
 
             // A runner and an air-support crate on show for the AIR SUPPORT task, behind the human.
-            var runner = Obj("Mexican", null, -29, 0.1f, RunnerBody);
-            var body = runner.Add<Rigidbody2D>();
-            body.drag = 0.5f;
-            var c = runner.Add<CircleCollider2D>();
-            c.radius = 0.3f;
-            c.offset = new Vector2(0, 0.3f);
-            runner.Add<SpriteRenderer>().size = new Vector2(0.5f, 0.6f);
-            runner.Add<Mexican>();
-            Obj("Shadow", runner, active: false).Add<SpriteRenderer>();
-            var trigger = Obj("Trigger", runner, 0, 0, RunnerTrigger).Add<CircleCollider2D>();
-            trigger.radius = 0.22f;
-            trigger.offset = new Vector2(0, 0.3f);
-            trigger.isTrigger = true;
+            Runner(null, -29, 0.1f, walks: false);
             var crate = Obj("Air Support Crate", null, -27, 0.5f);
             crate.Add<SpriteRenderer>().size = new Vector2(1, 1);
 

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Named pools of prefabs. Acquire hands back a free (inactive) instance of the pool or a new
-/// one made from its prefab; Release deactivates an instance and keeps it for reuse. Instances
-/// carry the pool's name, so they can be found by it.
+/// one made from its prefab; Release deactivates an instance and keeps it for reuse under the
+/// pool manager. Instances carry the pool's name, so they can be found by it.
 /// </summary>
 public class ObjectPoolManager : MonoBehaviour
 {
@@ -30,11 +30,7 @@ public class ObjectPoolManager : MonoBehaviour
     public GameObject Acquire(string _name)
     {
         GameObject go = Take(_name);
-
-        if (go != null)
-        {
-            go.SetActive(true);
-        }
+        go.SetActive(true);
 
         return go;
     }
@@ -43,13 +39,10 @@ public class ObjectPoolManager : MonoBehaviour
     {
         GameObject go = Take(_name);
 
-        if (go != null)
-        {
-            // Placed before it is enabled, so its OnEnable already sees the new position.
-            go.transform.position = _position;
-            go.transform.rotation = _rotation;
-            go.SetActive(true);
-        }
+        // Placed before it is enabled, so its OnEnable already sees the new position.
+        go.transform.position = _position;
+        go.transform.rotation = _rotation;
+        go.SetActive(true);
 
         return go;
     }
@@ -57,6 +50,7 @@ public class ObjectPoolManager : MonoBehaviour
     public void Release(GameObject _go)
     {
         _go.SetActive(false);
+        _go.transform.parent = transform;
 
         List<GameObject> list = GetList(_go.name);
         if (!list.Contains(_go))
@@ -66,12 +60,11 @@ public class ObjectPoolManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A free instance of the pool, still inactive, or null when no pool has that name.
+    /// A free instance of the pool, still inactive.
     /// </summary>
     private GameObject Take(string _name)
     {
         List<GameObject> list = GetList(_name);
-        list.RemoveAll(t => t == null);
 
         for (int i = 0; i < list.Count; i++)
         {
@@ -82,11 +75,6 @@ public class ObjectPoolManager : MonoBehaviour
         }
 
         Pool pool = Pools.Find(t => t.Name == _name);
-        if (pool == null || pool.Prefab == null)
-        {
-            Debug.LogError("ObjectPoolManager: no pool named " + _name);
-            return null;
-        }
 
         bool prefab_active = pool.Prefab.activeSelf;
         pool.Prefab.SetActive(false);

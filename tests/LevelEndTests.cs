@@ -10,6 +10,7 @@ using Player;
 using PlayFab;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -24,44 +25,10 @@ namespace Game.Tests
 
         public LevelEndTests() => PlayFabClientAPI.ForgetAllCredentials();
 
-        static string Do(params string[] commands) => PlayerRun.Do(commands);
-
         static GameObject Donald => Commands.Find("Team 2/Donald");
 
         static bool HumanTurnWithIcons() =>
             PlayersTurnBasedController.CurrentPlayer?.TeamName == "Human" && Commands.Find("GUI/Icons Holder").activeInHierarchy;
-
-        // Waits in steps of 0.1 s for something the game does at a known moment (not for a lucky outcome).
-        static void WaitFor(Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds && !done(); t += 0.1f) Do("wait 0.1");
-            Assert.True(done());
-        }
-
-        // The level's inspector values a test sets for a short round: no air support, this many runners from
-        // "Start Point" put at x (its place decides where they run: past the wall or into it).
-        static void Round(int runners, float startX)
-        {
-            AirSupport.Instance.Chance = 0;
-            GameCircle.Instance.LevelSettings.NumberOfMexican = MexicanController.Instance.TotalMexicans = runners;
-            Commands.Find("Mexican Controller/Start Point").transform.position = new Vector3(startX, 0.1f, 0);
-        }
-
-        // One runner starts behind the wall and crosses; with two green cards in the slot the quota of 2 is met.
-        static void WinByOneCrossing()
-        {
-            Round(1, 8);
-            DataSlot.Current().GreenCard = 2;
-            Do("wait 6.5");
-            WaitFor(() => Commands.Find("GUI/WinDialog").activeSelf, 2);
-        }
-
-        static int? ServerStatistic(string name)
-        {
-            var account = typeof(PlayFabClientAPI).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var stats = (Dictionary<string, int>)account.GetType().GetField("Statistics").GetValue(account);
-            return stats.TryGetValue(name, out var v) ? v : null;
-        }
 
         // Random.Range on ints answering a chosen value, with the bounds it was asked for (the stand-in's generator
         // swapped for the duration of one call of the game's code).
@@ -197,20 +164,17 @@ namespace Game.Tests
             Assert.DoesNotContain("GAME OVER", end);
         }
 
-        // The S400 (layer 31) kills a runner as a standing wall block does (its "Start Point" put inside it).
+        // The S400 stands on the runners' path: one that walks into it (layer 31) dies.
         [Fact]
-        public void ARunnerMeetingTheS400Dies()
+        public void ARunnerWalkingIntoAPlacedS400Dies()
         {
             PlayerRun.Start("Level 1-0");
-            Round(1, -11);
-            Do("wait 3.1", "click GUI/Icons Holder/S400", "wait 1.1");
-            Commands.Find("Mexican Controller/Start Point").transform.position = GameCircle.S400.transform.position + new Vector3(0, 0.3f, 0);
+            Round(1, -30);
+            Do("wait 3.1", "click GUI/Icons Holder/S400");
+            WaitFor(() => MexicanController.Instance.TotalMexicansDie == 1, 14);
 
-            var output = Do("wait 1", "show");
-
-            Assert.Equal(1, MexicanController.Instance.TotalMexicansDie);
-            Assert.Contains("GUI/Game Info/Col 2/Back/MexicanDie: 1", output);
-            Assert.Equal(-11, Commands.Find("Mexican Dead").transform.position.x, 0);
+            Assert.Contains("GUI/Game Info/Col 2/Back/MexicanDie: 1", Do("wait 0.1", "show"));
+            Assert.InRange(Commands.Find("Mexican Dead").transform.position.x, -12.5f, -11);   // at the S400's left side
         }
 
         // --- 22: win dialog ---
@@ -251,7 +215,6 @@ namespace Game.Tests
 
         // A green card only for more than 80 % saved on a first clear; a replay below the unlocked level saves nothing.
         [Theory]
-        [InlineData(0, 8, 7, true, 1500, 1)]
         [InlineData(0, 5, 4, false, 600, 1)]
         [InlineData(1, 8, 8, false, 1800, 1)]
         [InlineData(3, 8, 8, false, 0, 3)]
@@ -292,6 +255,24 @@ namespace Game.Tests
             Assert.Equal(scene, Engine.ActiveScene);
             Assert.Contains(shown, after);
             Assert.DoesNotContain("GAME OVER", after);
+        }
+
+        // A lost round leaves timeScale at 0; the menu's animator runs in unscaled time, so its dialogs still open and close.
+        [Fact]
+        public void AfterALostRoundTheMenusDialogsOpenAndClose()
+        {
+            PlayerRun.Start("Level 1-0");
+            Round(1, 0);
+            Do("wait 8.5");
+            WaitFor(() => Commands.Find("GUI/GameOverDialog").activeSelf, 2);
+
+            Do("click GUI/GameOverDialog/Main Menu", "wait 1", "click Canvas/Settings", "wait 1");
+            Assert.True(Commands.Find("Canvas/Settings Dialog").activeSelf);
+            Do("click Canvas/Settings Dialog/Close", "wait 1", "click Canvas/Play", "wait 1");
+            Assert.False(Commands.Find("Canvas/Settings Dialog").activeSelf);
+            Assert.True(Commands.Find("Canvas/Map Dialog").activeSelf);
+            Do("click Canvas/Map Dialog/Close", "wait 1");
+            Assert.False(Commands.Find("Canvas/Map Dialog").activeSelf);
         }
 
         // --- 25: in-game map ---

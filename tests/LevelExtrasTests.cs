@@ -8,6 +8,7 @@ using Player;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -17,39 +18,14 @@ namespace Game.Tests
     /// </summary>
     public class LevelExtrasTests
     {
-        const string P1Aim = "Team 1/Player 1/ClickableArea";
         const string AtTheWallBase = "drag " + P1Aim + " -20 1 -23 0.2";   // a bazooka without wind hits the wall low
 
-        static string Current => PlayersTurnBasedController.CurrentPlayer?.Player.name;
-
-        static string Do(params string[] commands) => PlayerRun.Do(commands);
-
         static T Prefab<T>(string name) where T : Component => Commands.Find("Prefabs/" + name).GetComponent<T>();
-
-        // The pooled objects in play whose name starts so (the pool keeps its instances at the scene's root).
-        static GameObject[] InPlay(string name) => Engine.Roots.Where(r => r.activeSelf && r.name.StartsWith(name)).ToArray();
-
-        static Human Human(string name) => Commands.Find("Team 1/" + name).GetComponent<Human>();
 
         static int Saved(WeaponDefine weapon)
         {
             DataSlot.Load();   // what the save file holds
             return DataSlot.Current().WeaponArsenal.Find(w => w.Name == weapon).Amount;
-        }
-
-        // Frame by frame until the game has done something it does at a known moment (not until a lucky outcome).
-        static void WaitFor(Func<bool> done, float seconds)
-        {
-            for (int i = 0; i < seconds * 60 && !done(); i++) Do("wait 0.0167");
-            Assert.True(done(), "not within " + seconds + " s; turn of " + Current);
-        }
-
-        // "Level 1-0" with one wind for every turn and no air support unless a test calls it.
-        static void Level(float wind = 0)
-        {
-            PlayerRun.Start("Level 1-0");
-            GameCircle.Instance.LevelSettings.WindDirectionMin = GameCircle.Instance.LevelSettings.WindDirectionMax = wind;
-            AirSupport.Instance.Chance = -1;
         }
 
         // Donald's cluster bomb can kill a human, which would change the turn order a test waits through.
@@ -63,11 +39,12 @@ namespace Game.Tests
             Level();
             Prefab<Catapult>("Catapult").MaxUse = 1;
             Prefab<ConstantForce2D>("Mexican").force = new Vector2(4, 0);   // a quicker runner, at the catapult sooner
+            PlayersTurnBasedController.Team1Equipment.Get(WeaponDefine.CATAPULT).Amount = 2;
 
             var placed = Do("wait 3.1", "click GUI/Icons Holder/Catapult", "wait 1.1", "tree GameCircle/Catapult Position", "tree GUI/Icons Holder/Catapult");
             Assert.StartsWith("Catapult Position\n  Catapult\n", placed);
-            Assert.Contains("    Txt \"0\"", placed);
-            Assert.Equal(0, Saved(WeaponDefine.CATAPULT));
+            Assert.Contains("    Txt \"1\"", placed);
+            Assert.Equal(1, Saved(WeaponDefine.CATAPULT));
             Do("wait 1");
             Assert.Equal("Donald", Current);   // placing it was the turn
 
@@ -77,10 +54,12 @@ namespace Game.Tests
             Assert.Equal("Mexican", rider.name);
 
             WaitFor(() => MexicanController.Instance.TotalMexicansPassBorder == 1, 4);   // launched over the wall
-            Assert.Null(rider.parent);
+            Assert.Equal(0, point.childCount);
             var gone = Do("wait 0.5", "tree GameCircle/Catapult Position");
-            Assert.StartsWith("Catapult Position\n  Catapult (inactive)\n", gone);
-            Assert.Contains("    Holder (inactive)\n", gone);
+            Assert.Equal("Catapult Position\n", gone);   // back in the pool
+
+            WaitFor(() => Current == "Player 1" || Current == "Player 2", 12);
+            Assert.StartsWith("Catapult [Button]\n", Do("tree GUI/Icons Holder/Catapult"));   // one catapult left
         }
 
         [Fact]

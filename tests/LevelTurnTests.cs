@@ -6,6 +6,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -15,24 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class LevelTurnTests
     {
-        const string P1Aim = "Team 1/Player 1/ClickableArea";
-
-        static string Current => PlayersTurnBasedController.CurrentPlayer?.Player.name;
-
-        static Human Human(string name) => Commands.Find("Team 1/" + name).GetComponent<Human>();
-
-        // The pooled objects in play whose name starts so (the pool places its instances at the scene's root).
-        static GameObject[] InPlay(string name) => Engine.Roots.Where(r => r.activeSelf && r.name.StartsWith(name)).ToArray();
-
-        // "Level 1-0" with its wind range set to one value and no air support, so a shot's path and the turn
-        // order do not depend on chance (CallOrNot succeeds when a draw of 0..100 is at most Chance).
-        static void Level(float wind = 0)
-        {
-            PlayerRun.Start("Level 1-0");
-            GameCircle.Instance.LevelSettings.WindDirectionMin = GameCircle.Instance.LevelSettings.WindDirectionMax = wind;
-            AirSupport.Instance.Chance = -1;
-        }
-
         [Fact]
         public void RoundStartShowsTheIntroThenAfterTheStartDelayTheFirstHumanTurnBeginsWithTheWind()
         {
@@ -137,6 +120,17 @@ namespace Game.Tests
             Assert.Equal("Player 1", Current);
             PlayerRun.Do("wait 1.6");   // then Pause_Between_Turns
             Assert.Equal("Donald", Current);
+        }
+
+        // Movement's state is static: a walk left by loading the next level must not end that level's first turn.
+        [Fact]
+        public void AWalkLeftByLoadingTheNextLevelDoesNotEndItsFirstTurn()
+        {
+            Level();
+            PlayerRun.Do("wait 3.1", "click GUI/Icons Holder/Move", "scene Level 1-1", "wait 3.1");
+            Assert.Equal("Player 1", Current);
+            PlayerRun.Do("wait 6");
+            Assert.Equal("Player 1", Current);
         }
 
         [Fact]

@@ -5,14 +5,13 @@ using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
     /// <summary>The main menu's jobs (PLAN.md 1–4, 8, 9) through the "Main Menu" scene and the player's commands.</summary>
     public class MainMenuTests
     {
-        const string Maps = "Canvas/Map Dialog/Scroll View/Viewport/Content";
-
         static float Mixer(string name)
         {
             Commands.Find("Canvas").GetComponent<MainMenu>().AudioMixer.GetFloat(name, out var db);

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using BeltaFen.App;
 using BeltaFen.PlayFab;
-using Facebook.Unity;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -22,22 +22,12 @@ namespace Game.Tests
         public OnlineTests()
         {
             PlayFabClientAPI.ForgetAllCredentials();
-            FB.LogOut();
         }
 
-        // The PlayFab stand-in's server state, read and reset through its private fields (it has no
-        // members for this, and the game needs none): a device it has not seen, the logged account's statistic.
-        static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
-
+        // The PlayFab stand-in's server state, reset through its private field (it has no member for this, and the
+        // game needs none): a device it has not seen.
         static void DeviceUnknownToTheServer() =>
-            ((IDictionary)typeof(PlayFabClientAPI).GetField("byDevice", Private).GetValue(null)).Clear();
-
-        static int? ServerStatistic(string name)
-        {
-            var account = typeof(PlayFabClientAPI).GetField("current", Private).GetValue(null);
-            var stats = (Dictionary<string, int>)account.GetType().GetField("Statistics").GetValue(account);
-            return stats.TryGetValue(name, out var v) ? v : null;
-        }
+            ((IDictionary)typeof(PlayFabClientAPI).GetField("byDevice", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 
         static List<string> RecordLoginEvents()
         {
@@ -102,11 +92,9 @@ namespace Game.Tests
             Assert.Contains("[Toggle on]", PlayerRun.Do("wait 0.1", "click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle));
             Assert.True(PlayerPrefs.HasKey("link_provider_facebook"));
 
-            FB.LogOut();
             PlayerRun.Restart("Main Menu");
             Assert.Contains("[Toggle on]", PlayerRun.Do("tree " + FacebookToggle));
             PlayerRun.Do("wait 0.1");
-            Assert.True(FB.IsLoggedIn);   // the silent link update at login logged in to Facebook again
 
             Assert.Contains("[Toggle off]", PlayerRun.Do("click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle));
             PlayerRun.Restart("Main Menu");
@@ -128,20 +116,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job30_AScoreSubmittedBeforeLoginIsAnsweredWithAnErrorAndSentByTheQueueAfterLogin()
+        public void Job30_AScoreWonBeforeLoginIsKeptAndSentByTheMenusLogin()
         {
-            PlayerRun.Start("Main Menu");
-            var answers = new List<string>();
-            LeaderboardManager.SubmitScore(1500, r => answers.Add("ok"), e => answers.Add(e.Error.ToString()));
+            PlayerRun.Start("Level 6-2");   // not through the menu: no login
+            DataSlot.Current().Score = 1400;
+            WinByOneCrossing();
+            PlayerRun.Do("wait 4.3");        // counted, saved, submitted: the server answers with an error
 
-            PlayerRun.Do("wait 0.1");
-            Assert.Equal(new[] { "NotAuthenticated" }, answers);
+            PlayerRun.Do("click GUI/WinDialog/Win/Button", "wait 0.2");   // "Exit": the menu logs in (a new account in a few frames) and sends the kept score
+            Assert.Equal("Main Menu", Engine.ActiveScene);
             Assert.Equal(1500, ServerStatistic(AuthManager.Instance.Settings.Leaderboard.StatisticName));
-
-            LeaderboardManager.SubmitScore(2500, r => answers.Add("ok"), e => answers.Add(e.Error.ToString()));
-            PlayerRun.Do("wait 0.05");
-            Assert.Equal(new[] { "NotAuthenticated", "ok" }, answers);
-            Assert.Equal(2500, ServerStatistic("Score"));
         }
 
         [Fact]

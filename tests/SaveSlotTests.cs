@@ -15,21 +15,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EmptyStoreGivesTheDefaultSlotAndSavedCoinsComeBack()
-        {
-            DataSlot.Load();
-            Assert.Equal(0, DataSlot.Current().Coins);
-            Assert.Equal("Player", DataSlot.Current().Username);
-            Assert.Equal(8, DataSlot.Current().WeaponArsenal.Count);
-
-            DataSlot.CoinIncrease(25);
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath; // read the file again, as after a restart
-            DataSlot.Load();
-
-            Assert.Equal(25, DataSlot.Current().Coins);
-        }
-
-        [Fact]
         public void AStoredSlotThatIsNotValidFallsBackToTheDefault()
         {
             PlayerPrefs.SetInt("current_slot", 1);

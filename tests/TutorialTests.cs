@@ -6,15 +6,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI.Extensions;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
     /// <summary>The guided tutorial (PLAN.md job 28) through the "Tutorial" scene and the player's commands.</summary>
     public class TutorialTests
     {
-        const string Maps = "Canvas/Map Dialog/Scroll View/Viewport/Content";
         const string Says = "Tutorial/Vlad/Talk Balloon/";
-        const string Fire = "drag Team 1/Player 1/ClickableArea -20 1 -24 -1";
+        const string Fire = "drag " + P1Aim + " -20 1 -24 -1";
 
         static TaskManager Tasks => Tutorial.Instance.TaskManager;
 

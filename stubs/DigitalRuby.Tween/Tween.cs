@@ -39,7 +39,7 @@ namespace DigitalRuby.Tween
         internal Tween(object key, T start, T end, float duration, Func<float, float> scale, Func<T, T, float, T> lerp,
             Action<ITween<T>> progress, Action<ITween<T>> completion)
         {
-            Key = key; this.start = start; this.end = end; Duration = duration; Scale = scale ?? TweenScaleFunctions.Linear;
+            Key = key; this.start = start; this.end = end; Duration = duration; Scale = scale;
             this.lerp = lerp; this.progress = progress; this.completion = completion; CurrentValue = start;
         }
 
@@ -80,9 +80,8 @@ namespace DigitalRuby.Tween
 
         static Tween<T> Add<T>(Tween<T> t)
         {
-            if (t.Key != null)
-                foreach (var old in tweens.ToArray())
-                    if (Equals(old.Key, t.Key)) { old.Dead = true; tweens.Remove(old); }
+            foreach (var old in tweens.ToArray())
+                if (Equals(old.Key, t.Key)) { old.Dead = true; tweens.Remove(old); }
             tweens.Add(t);
             return t;
         }

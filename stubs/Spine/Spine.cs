@@ -12,8 +12,7 @@ namespace Spine
 
     public class Event
     {
-        public Event(float time, EventData data) { Time = time; Data = data; }
-        public float Time { get; }
+        public Event(EventData data) { Data = data; }
         public EventData Data { get; }
     }
 
@@ -21,9 +20,9 @@ namespace Spine
 
     public class Skeleton
     {
-        public float ScaleX = 1f, ScaleY = 1f;
+        public float ScaleX = 1f;
         // Flipping on X is a negative ScaleX.
-        public bool FlipX { get => ScaleX < 0; set => ScaleX = value ? -System.Math.Abs(ScaleX) : System.Math.Abs(ScaleX); }
+        public bool FlipX { set => ScaleX = value ? -System.Math.Abs(ScaleX) : System.Math.Abs(ScaleX); }
     }
 
     public class AnimationState
@@ -32,7 +31,7 @@ namespace Spine
         public event TrackEntryEventDelegate Event;
 
         // Called by the engine's Animator for a scene-given clip event.
-        public void RaiseEvent(string name) => Event?.Invoke(new TrackEntry(), new Event(0f, new EventData(name)));
+        public void RaiseEvent(string name) => Event?.Invoke(new TrackEntry(), new Event(new EventData(name)));
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI package; Unity is not on this machine): the event
-// system, pointer event data and the handler interfaces that game scripts implement. There is no
-// raycasting: the player's down/up/drag commands call the handlers of the named object directly.
+// system, pointer event data and the handler interfaces that game scripts implement. The player's
+// down/up/drag commands call the handlers of the named object directly; IsPointerOverGameObject looks
+// for UI under the mouse.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -11,25 +12,26 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        static EventSystem s_Current;
+        // The scene's EventSystem sets itself when enabled.
+        public static EventSystem current { get; private set; }
 
-        // The scene's EventSystem sets itself when enabled; without one, one is made on first use.
-        public static EventSystem current
+        void OnEnable() { current = this; }
+        void OnDisable() { if (current == this) current = null; }
+
+        // True when an active Graphic with raycastTarget on holds Input.mousePosition in its rect (screen
+        // units, as on the scenes' overlay canvases: sizeDelta placed around the position by the pivot).
+        public bool IsPointerOverGameObject()
         {
-            get
+            Vector2 m = Input.mousePosition;
+            foreach (var go in Engine.AllObjects())
             {
-                if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
-                return s_Current;
+                var g = go.GetComponent<UI.Graphic>();
+                if (g == null || !g.enabled || !g.raycastTarget || !go.activeInHierarchy || !(go.transform is RectTransform r)) continue;
+                if (new Rect(r.position.x - r.sizeDelta.x * r.pivot.x, r.position.y - r.sizeDelta.y * r.pivot.y, r.sizeDelta.x, r.sizeDelta.y).Contains(m)) return true;
             }
-            set { s_Current = value; }
+            return false;
         }
-
-        void OnEnable() { s_Current = this; }
-        void OnDisable() { if (s_Current == this) s_Current = null; }
-
-        // Commands reach UI objects by path, never by a screen raycast, so no pointer is over UI.
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
+        public bool IsPointerOverGameObject(int pointerId) { return IsPointerOverGameObject(); }
     }
 
     public class BaseEventData

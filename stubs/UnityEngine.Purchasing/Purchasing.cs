@@ -7,10 +7,11 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Pending }
+    // Initialisation never fails here; the game's listener still names the type.
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { PaymentDeclined }
 
     public class ProductDefinition
     {
@@ -43,7 +44,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }
@@ -68,7 +68,6 @@ namespace UnityEngine.Purchasing
             var products = builder.Products.ToArray();
             Engine.Later(() =>
             {
-                if (products.Length == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
                 var c = new Store(listener);
                 foreach (var d in products) c.Get(d.id, d.type);
                 listener.OnInitialized(c, new Extensions());
@@ -124,7 +123,6 @@ namespace UnityEngine.Purchasing
         public bool IsPending(string productId) => Store.Pending.Contains(productId);
 
         public void OnInitialized(IStoreController controller, IExtensionProvider extensions) { }
-        public void OnInitializeFailed(InitializationFailureReason error) { }
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
         {

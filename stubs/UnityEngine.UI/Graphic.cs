@@ -19,15 +19,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Filled }
         public Type type = Type.Simple;
-        [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
-        Sprite m_OverrideSprite;
 
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        // Reads back the sprite shown: the override if one is set, else sprite.
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
+        // No image is given a sprite: the game shows its icons through overrideSprite.
+        public Sprite sprite => null;
+        public Sprite overrideSprite { get; set; }
         // Clamped to 0..1 as in Unity; Movement waits for it to reach exactly 0.
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Animator (Unity is not on this machine). No clips are played: it keeps its
 // parameters, and the scene may give it clip events ("when trigger or bool X is set, or integer X is set to V
-// (key "X=V"), after t seconds of scaled time send message M to this object and raise Spine event E"), which is
+// (key "X=V"), after t seconds of scaled time (unscaled with updateMode UnscaledTime) send message M to this object and raise Spine event E"), which is
 // how the clips' animation events reach the scripts. Pending events wait while the animator is inactive or
 // disabled, and are dropped when it gets disabled (the clip stops); setting the parameter again restarts them.
 using System;
@@ -8,6 +8,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
+
     public class Animator : Behaviour
     {
         [Serializable]
@@ -21,18 +23,18 @@ namespace UnityEngine
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
+        public AnimatorUpdateMode updateMode = AnimatorUpdateMode.Normal;
+
         public void AddClipEvent(string parameter, float seconds, string message, string spineEvent = null)
             => clipEvents.Add(new ClipEvent { Key = parameter, Seconds = seconds, Message = message, SpineEvent = spineEvent });
 
         public void SetBool(string name, bool value) { bools[name] = value; if (value) Fire(name); }
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        // A trigger is a bool that stays set until ResetTrigger (no state machine consumes it here).
+        // A trigger is a bool that stays set (no state machine consumes it here).
         public void SetTrigger(string name) { bools[name] = true; Fire(name); }
-        public void ResetTrigger(string name) => bools[name] = false;
         public void SetInteger(string name, int value) { ints[name] = value; Fire(name + "=" + value); }
         public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
 
         void Fire(string key)
         {
@@ -52,7 +54,7 @@ namespace UnityEngine
             if (!engineEnabled) return;
             foreach (var p in pending.ToArray())
             {
-                p.Left -= Time.deltaTime;
+                p.Left -= updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
                 if (p.Left > 0f || !pending.Remove(p)) continue;
                 if (p.Event.Message != null) Engine.Send(gameObject, p.Event.Message);
                 if (p.Event.SpineEvent != null) GetComponent<Spine.Unity.SkeletonAnimation>()?.AnimationState.RaiseEvent(p.Event.SpineEvent);

@@ -7,16 +7,14 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { _name = name, length = (float)lengthSamples / frequency };
+        public float length { get; }
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop, playOnAwake = true;
-        public float pitch = 1f, volume = 1f;
+        public float pitch = 1f;
         [NonSerialized] bool playing;
         [NonSerialized] float startedAt;
 

@@ -1,10 +1,10 @@
 // Stand-in for the Unity player's internals (Unity is not on this machine): the scene's objects, the
-// lifecycle, messages by name, the frame loop, coroutines, Instantiate, Destroy and scene loading.
+// lifecycle, messages by name, the frame loop, coroutines, Instantiate and scene loading.
 //
 // Note for the other stand-ins: every Component has `internal virtual void OnEngineEnable() {}` and
 // `internal virtual void OnEngineDisable() {}`. The engine calls OnEngineEnable when the component becomes
 // effectively enabled (its object active in the hierarchy and, for a Behaviour, enabled) just before OnEnable,
-// and OnEngineDisable just after OnDisable (deactivation, disabling, destruction, scene unload, Reset).
+// and OnEngineDisable just after OnDisable (deactivation, disabling, scene unload, Reset).
 // Object.Instantiate copies public and [SerializeField] fields (not [NonSerialized], not delegates); a field
 // holding a plain class is copied only when that class is [Serializable]; other fields keep the clone's
 // constructor values.
@@ -22,14 +22,12 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(int frame, Action action)> later = new List<(int, Action)>();
-        static readonly List<GameObject> toDestroy = new List<GameObject>();
         internal static readonly List<Camera> cameras = new List<Camera>();
         internal static readonly List<Animator> animators = new List<Animator>();
         static readonly List<AsyncOperation> loadOps = new List<AsyncOperation>();
         static string pendingScene, clickLabel;
         static List<string> guiLabels = new List<string>(), guiDrawing;
         static int frame, suspended;
-        static bool inFrame;
         static double fixedTime;
         internal static GameObject constructing;
 
@@ -65,7 +63,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var r in roots.ToArray()) DestroyNow(r);
-            roots.Clear(); behaviours.Clear(); coroutines.Clear(); later.Clear(); toDestroy.Clear();
+            roots.Clear(); behaviours.Clear(); coroutines.Clear(); later.Clear();
             cameras.Clear(); animators.Clear(); loadOps.Clear();
             pendingScene = null; clickLabel = null; guiLabels = new List<string>(); ActiveScene = null;
             QuitRequested = false; suspended = 0; fixedTime = 0;
@@ -79,7 +77,7 @@ namespace UnityEngine
 
         public static void Frame(float dt)
         {
-            frame++; inFrame = true;
+            frame++;
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.unscaledTime += dt;
@@ -109,8 +107,6 @@ namespace UnityEngine
                 guiDrawing = new List<string>();
                 foreach (var b in Live()) Call(b, "OnGUI");
                 guiLabels = guiDrawing; guiDrawing = null; clickLabel = null;
-                foreach (var go in toDestroy.ToArray()) DestroyNow(go);
-                toDestroy.Clear();
                 // As in Unity, an async load takes frames: progress 0.45, then 0.9 (loaded, awaiting activation), then it activates.
                 if (pendingScene != null && loadOps.Any(op => op.progress < 0.9f))
                     foreach (var op in loadOps) op.progress = Math.Min(0.9f, op.progress + 0.45f);
@@ -122,7 +118,7 @@ namespace UnityEngine
                     foreach (var op in ops) { op.progress = 1f; op.isDone = true; }
                 }
             }
-            finally { Input.EndFrame(); inFrame = false; }
+            finally { Input.EndFrame(); }
         }
 
         static IEnumerable<MonoBehaviour> Live() => behaviours.ToArray().Where(b => b.engineEnabled && !b.destroyed);
@@ -158,12 +154,10 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type)
         {
-            if (type == typeof(Transform)) return go.transform;
             if (type == typeof(RectTransform))
             {
                 // Unity replaces the plain Transform with a RectTransform.
                 var old = go.transform;
-                if (old is RectTransform) return old;
                 var rt = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
                 rt.parentT = old.parentT;
                 rt.children.AddRange(old.children);
@@ -248,20 +242,6 @@ namespace UnityEngine
             c.engineEnabled = false;
             if (c is MonoBehaviour) Call(c, "OnDisable");
             Guard(c, "OnEngineDisable", c.OnEngineDisable);
-        }
-
-        internal static void Destroy(Object obj)
-        {
-            if (obj is null || obj.destroyed) return;
-            if (obj is GameObject go) { if (inFrame) toDestroy.Add(go); else DestroyNow(go); }
-            else if (obj is Component c && !(c is Transform))
-            {
-                DeactivateComponent(c);
-                if (c.awakened && c is MonoBehaviour) Call(c, "OnDestroy");
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-                Forget(c);
-            }
         }
 
         // OnDisable for what was enabled, OnDestroy for what was awake, then the objects are gone.
@@ -376,10 +356,9 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original)
         {
-            var source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("Instantiate: only game objects and components can be cloned");
+            var source = (GameObject)original;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root;
             suspended++;
@@ -391,8 +370,6 @@ namespace UnityEngine
                     if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, map, 0);
             }
             finally { suspended--; }
-            if (position.HasValue) root.transform.position = position.Value;
-            if (rotation.HasValue) root.transform.rotation = rotation.Value;
             if (suspended == 0 && root.activeInHierarchy) Activate(root);
             return map[original];
         }

@@ -15,11 +15,7 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Engine.Clone(original, position, rotation);
-
-        public static void Destroy(Object obj) => Engine.Destroy(obj);
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
         public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
 
         public static bool operator ==(Object a, Object b)
@@ -82,15 +78,11 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)Engine.AddComponent(this, typeof(T));
 
-        // The first active object with that name (or path "a/b"), in hierarchy order.
+        // The first active object with that name, in hierarchy order.
         public static GameObject Find(string name)
         {
             foreach (var go in Engine.AllObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (name.Contains('/')) { var t = go.transform.Find(name); if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; }
-                else if (go.name == name) return go;
-            }
+                if (go.activeInHierarchy && go.name == name) return go;
             return null;
         }
 
@@ -114,7 +106,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }

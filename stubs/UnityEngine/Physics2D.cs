@@ -13,7 +13,7 @@ namespace UnityEngine
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 
     [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezeRotation = 4 }
 
     public class Rigidbody2D : Component
     {
@@ -29,7 +29,7 @@ namespace UnityEngine
             get => type;
             set { type = value; if (value == RigidbodyType2D.Static) { v = Vector2.zero; angularVelocity = 0f; } }
         }
-        public bool isKinematic { get => type == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public bool isKinematic { set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 velocity { get => v; set { if (type != RigidbodyType2D.Static) v = value; } }
 
         // ForceMode2D.Force: the sum of the step's forces acts over that step (dv = F / mass * dt).
@@ -52,7 +52,6 @@ namespace UnityEngine
             torque = 0f;
             if (type == RigidbodyType2D.Static) return;
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
             if ((constraints & RigidbodyConstraints2D.FreezeRotation) != 0) angularVelocity = 0f;
             if (v.x != 0f || v.y != 0f) Move(v.x * dt, v.y * dt);
             if (angularVelocity != 0f) transform.Rotate(new Vector3(0f, 0f, angularVelocity * dt));

@@ -1,16 +1,13 @@
 // Stand-in for UnityEngine's rendering types (Unity is not on this machine): Renderer, SpriteRenderer,
-// MeshRenderer, Sprite, Material, TextMesh and an orthographic Camera. Nothing is drawn; the values are kept.
-// Camera conversions use Screen (1920x1080), orthographicSize, aspect and the camera's position.
-using System.Collections.Generic;
-
+// MeshRenderer, Sprite, Material, TextMesh and an orthographic Camera. Nothing is drawn; the values that are
+// read back are kept. Camera conversions use Screen (1920x1080), orthographicSize, aspect and the camera's position.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        [SerializeField] Material m_Material;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
+        // Nothing reads these back: enabled is dropped, and no renderer has a material.
+        public bool enabled { set { } }
+        public Material sharedMaterial => null;
         public int sortingLayerID, sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -29,7 +26,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.localScale;
-                return new Bounds(transform.position, new Vector3(System.Math.Abs(size.x * s.x), System.Math.Abs(size.y * s.y), 0));
+                return new Bounds { size = new Vector3(System.Math.Abs(size.x * s.x), System.Math.Abs(size.y * s.y), 0) };
             }
         }
     }
@@ -39,17 +36,11 @@ namespace UnityEngine
         internal Sprite(string name) { _name = name; }
     }
 
+    // Keeps its name only: no shader runs, so the values set are dropped.
     public class Material : Object
     {
-        Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Material(Material source)
-        {
-            if (source is null) return;
-            _name = source._name;
-            floats = new Dictionary<string, float>(source.floats);
-        }
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
+        public Material(Material source) { if (!(source is null)) _name = source._name; }
+        public void SetFloat(string name, float value) { }
     }
 
     public class TextMesh : Component
@@ -61,8 +52,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
-        [SerializeField] float m_Aspect = -1f;
-        public float aspect { get => m_Aspect > 0 ? m_Aspect : (float)Screen.width / Screen.height; set => m_Aspect = value; }
+        public float aspect => (float)Screen.width / Screen.height;
 
         // The first enabled camera, on an active object, tagged "MainCamera".
         public static Camera main
@@ -90,6 +80,5 @@ namespace UnityEngine
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
     }
 }

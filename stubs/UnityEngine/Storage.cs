@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's PlayerPrefs, JsonUtility and Resources (Unity is not on this machine).
 // PlayerPrefs: a JSON file at PlayerPrefs.FilePath (env PLAYERPREFS_PATH, else playerprefs.json in the current
-// directory), read lazily (again after FilePath is set) and written on every change.
+// directory; an empty file holds no prefs), read lazily (again after FilePath is set) and written on every change.
 // JsonUtility: Unity's rules: public and [SerializeField] fields of [Serializable] classes, lists, arrays,
 // enums as numbers; no properties, dictionaries or Nullable.
 // Resources.LoadAll<Sprite>(path): one Sprite per file in <Resources.Root>/<path>/, named as the file.
@@ -26,7 +26,7 @@ namespace UnityEngine
         static Dictionary<string, JsonElement> Store()
         {
             if (store == null)
-                store = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)) : new Dictionary<string, JsonElement>();
+                store = File.Exists(path) && new FileInfo(path).Length > 0 ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)) : new Dictionary<string, JsonElement>();
             return store;
         }
 
@@ -147,13 +147,12 @@ namespace UnityEngine
                         if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources"))) return root = Path.Combine(d.FullName, "src", "Resources");
                 return null;
             }
-            set => root = value;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Root == null ? null : Path.Combine(Root, path);
-            if (typeof(T) != typeof(Sprite) || dir == null || !Directory.Exists(dir)) return new T[0];
+            if (dir == null || !Directory.Exists(dir)) return new T[0];
             return Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal)
                 .Select(n => (T)(Object)new Sprite(n)).ToArray();
         }

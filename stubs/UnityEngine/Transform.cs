@@ -70,21 +70,16 @@ namespace UnityEngine
     {
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
+        public Vector2 anchoredPosition { set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
     }
 
     public static class RectTransformUtility
     {
-        // The screen point in the rectangle's local space: through the camera when given (a world-space or
-        // camera canvas), else screen units (an overlay canvas).
+        // The screen point in the rectangle's local space, in screen units: the camera is always null here
+        // (Canvas.worldCamera of an overlay canvas).
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            Vector3 p = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(screenPoint);
-            localPoint = p - rect.position;
+            localPoint = (Vector3)screenPoint - rect.position;
             return true;
         }
     }

@@ -25,13 +25,10 @@ namespace BeltaFen.GUI
         public List<MainMenuStruct> _MainMenu = new List<MainMenuStruct>();
 
         /// <summary>
-        /// Values of the HUD animator's "Icons" integer (see Game.ShowMainIcons): 1 weapon icons,
-        /// 2 movement icons, 3 hides every icon.
+        /// Values of the HUD animator's "Icons" integer: 3 hides every icon.
         /// </summary>
         public enum IconsType
         {
-            WEAPONS = 1,
-            MOVEMENT = 2,
             UNSELECT = 3
         }
 

@@ -1,7 +1,3 @@
-using System;
-using PlayFab;
-using PlayFab.ClientModels;
-
 namespace BeltaFen.PlayFab
 {
     /// <summary>
@@ -9,8 +5,6 @@ namespace BeltaFen.PlayFab
     /// </summary>
     public interface ILoginProvider
     {
-        ILoginProvider Init(Action<LoginResult> _complete, Action<PlayFabError> _error);
-
         ILoginProvider Login();
     }
 }

@@ -38,7 +38,7 @@ namespace BeltaFen.PlayFab
 
         private static void Send(int _score, Action<UpdatePlayerStatisticsResult> _success, Action<PlayFabError> _error)
         {
-            var settings = AuthManager.Instance != null ? AuthManager.Instance.Settings.Leaderboard : new Leaderboard.Entity.Settings();
+            var settings = AuthManager.Instance.Settings.Leaderboard;
 
             PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest() {
                 Statistics = new List<StatisticUpdate>() {

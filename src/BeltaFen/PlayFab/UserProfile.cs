@@ -9,17 +9,10 @@ namespace BeltaFen.PlayFab
     /// </summary>
     public static class UserProfile
     {
-        public static string PlayFabId;
         public static string DisplayName;
 
         public static void Update(PlayerProfileModel _profile)
         {
-            if (_profile == null)
-            {
-                return;
-            }
-
-            PlayFabId = _profile.PlayerId;
             DisplayName = _profile.DisplayName;
         }
 

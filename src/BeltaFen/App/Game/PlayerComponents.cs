@@ -5,8 +5,9 @@ using BeltaFen.App.Game.Players.Components;
 namespace BeltaFen.App.Game
 {
     /// <summary>
-    /// Components of one player, filled by PlayersTurnBasedController.GrabAllPlayers. A human
-    /// gets Human, Rigidbody2D, SkeletonAnimation, Animator and Aim; the CPU gets CPU only.
+    /// Components of one player, filled by PlayersTurnBasedController.GrabAllPlayers. Both get
+    /// Player; a human also gets Human, Rigidbody2D, SkeletonAnimation, Animator and Aim, the CPU
+    /// gets CPU.
     /// </summary>
     public class PlayerComponents
     {

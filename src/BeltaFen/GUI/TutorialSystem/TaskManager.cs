@@ -24,7 +24,6 @@ namespace BeltaFen.GUI.TutorialSystem
         {
             for (int i = 0; i < _tasks.Length; i++)
             {
-                _tasks[i].TaskProgress = TaskProgress.NONE;
                 Tasks.Enqueue(_tasks[i]);
             }
         }

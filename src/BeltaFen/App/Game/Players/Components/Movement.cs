@@ -43,6 +43,7 @@ namespace BeltaFen.App.Game.Players.Components
 
         static void OnNewTurnBegin()
         {
+            Active = false;
             CurrentPlayer = PlayersTurnBasedController.CurrentPlayer;
 
             // A player without a Rigidbody2D gets no movement this turn. A null CurrentPlayer
