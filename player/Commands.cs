@@ -132,10 +132,17 @@ namespace Player
             return null;
         }
 
-        static T Get<T>(string path, TextWriter output) where T : Component
+        static GameObject Found(string path, TextWriter output)
         {
             var go = Find(path);
-            if (go == null) { output.WriteLine("no object: " + path); return null; }
+            if (go == null) output.WriteLine("no object: " + path);
+            return go;
+        }
+
+        static T Get<T>(string path, TextWriter output) where T : Component
+        {
+            var go = Found(path, output);
+            if (go == null) return null;
             var c = go.GetComponent<T>();
             if (c == null) output.WriteLine("no " + typeof(T).Name + " on: " + path);
             return c;
@@ -177,9 +184,8 @@ namespace Player
         // Pointer input reaches only an active object, as a touch does.
         static GameObject Active(string path, TextWriter output)
         {
-            var go = Find(path);
-            if (go == null) output.WriteLine("no object: " + path);
-            else if (!go.activeInHierarchy) { output.WriteLine("not active: " + path); go = null; }
+            var go = Found(path, output);
+            if (go != null && !go.activeInHierarchy) { output.WriteLine("not active: " + path); go = null; }
             return go;
         }
 
@@ -256,9 +262,8 @@ namespace Player
 
         static void Where(string path, TextWriter output)
         {
-            var go = Find(path);
-            if (go == null) output.WriteLine("no object: " + path);
-            else output.WriteLine(path + ": " + F(go.transform.position.x) + " " + F(go.transform.position.y));
+            var go = Found(path, output);
+            if (go != null) output.WriteLine(path + ": " + F(go.transform.position.x) + " " + F(go.transform.position.y));
         }
 
         // Short notes on what an object is: inactive/disabled, widget state, image and text.
@@ -278,7 +283,7 @@ namespace Player
             var img = go.GetComponent<Image>();
             if (img != null)
             {
-                var sp = img.overrideSprite ?? img.sprite;
+                var sp = img.overrideSprite;
                 if (sp != null) m.Add("img=" + sp.name);
                 if (img.fillAmount < 1) m.Add("fill=" + F(img.fillAmount));
                 var c = img.color;

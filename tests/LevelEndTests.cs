@@ -237,15 +237,21 @@ namespace Game.Tests
 
         // --- 23: game over ---
 
+        // One runner runs into the wall: 0 crossed, no green cards, and the round is lost.
+        static void LoseByOneIntoTheWall()
+        {
+            PlayerRun.Start("Level 1-0");
+            Round(1, 0);
+            Do("wait 8.5");
+            WaitFor(() => Commands.Find("GUI/GameOverDialog").activeSelf, 2);
+        }
+
         [Theory]
         [InlineData("Retry", "Level 1-0", "GUI/Intro/Dialog/Intro: LEVEL 1")]
         [InlineData("Main Menu", "Main Menu", "Canvas/Score: Score: 0")]
         public void Job23_GameOverDialogRetriesTheLevelOrGoesBackToTheMenu(string button, string scene, string shown)
         {
-            PlayerRun.Start("Level 1-0");
-            Round(1, 0);                      // it runs into the wall: 0 crossed, no green cards
-            Do("wait 8.5");
-            WaitFor(() => Commands.Find("GUI/GameOverDialog").activeSelf, 2);
+            LoseByOneIntoTheWall();
             var over = Do("show");
 
             var after = Do("click GUI/GameOverDialog/" + button, "wait 0.1", "show");
@@ -261,10 +267,7 @@ namespace Game.Tests
         [Fact]
         public void AfterALostRoundTheMenusDialogsOpenAndClose()
         {
-            PlayerRun.Start("Level 1-0");
-            Round(1, 0);
-            Do("wait 8.5");
-            WaitFor(() => Commands.Find("GUI/GameOverDialog").activeSelf, 2);
+            LoseByOneIntoTheWall();
 
             Do("click GUI/GameOverDialog/Main Menu", "wait 1", "click Canvas/Settings", "wait 1");
             Assert.True(Commands.Find("Canvas/Settings Dialog").activeSelf);

@@ -23,8 +23,7 @@ namespace UnityEngine.UI
         public Type type = Type.Simple;
         [SerializeField] float m_FillAmount = 1f;
 
-        // No image is given a sprite: the game shows its icons through overrideSprite.
-        public Sprite sprite => null;
+        // The game shows its icons through overrideSprite; no image is given a sprite of its own.
         public Sprite overrideSprite { get; set; }
         // Clamped to 0..1 as in Unity; Movement waits for it to reach exactly 0.
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }

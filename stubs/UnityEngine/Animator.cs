@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine's Animator (Unity is not on this machine). No clips are played: it keeps its
-// parameters, and the scene may give it clip events ("when trigger or bool X is set, or integer X is set to V
-// (key "X=V"), after t seconds of scaled time (unscaled with updateMode UnscaledTime) send message M to this object and raise Spine event E"), which is
+// Stand-in for UnityEngine's Animator (Unity is not on this machine). No clips are played: it keeps its bool and
+// integer parameters (floats are read by no one, so they are dropped), and the scene may give it clip events
+// ("when trigger or bool X is set, or integer X is set to V (key "X=V"), after t seconds of scaled time, or of
+// unscaled time with updateMode UnscaledTime, send message M to this object and raise Spine event E"), which is
 // how the clips' animation events reach the scripts. Pending events wait while the animator is inactive or
 // disabled, and are dropped when it gets disabled (the clip stops); setting the parameter again restarts them.
 using System;
@@ -21,7 +22,6 @@ namespace UnityEngine
         readonly List<Pending> pending = new List<Pending>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public AnimatorUpdateMode updateMode = AnimatorUpdateMode.Normal;
 
@@ -34,7 +34,7 @@ namespace UnityEngine
         public void SetTrigger(string name) { bools[name] = true; Fire(name); }
         public void SetInteger(string name, int value) { ints[name] = value; Fire(name + "=" + value); }
         public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) => floats[name] = value;
+        public void SetFloat(string name, float value) { }
 
         void Fire(string key)
         {
