@@ -15,6 +15,12 @@ public class AnimatedShaderProperties : MonoBehaviour
         GetComponent<UnityEngine.UI.Image>().material = Material;
     }
 
+    // The copy belongs to this component alone, so it goes with it.
+    private void OnDestroy()
+    {
+        Destroy(Material);
+    }
+
     // Update is called once per frame
     void Update () {
         // Pushed every frame so that an Animator driving GrayScale is reflected right away.

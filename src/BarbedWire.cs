@@ -30,8 +30,9 @@ public class BarbedWire : MonoBehaviour
             }
             Effect.active = true;
             BeltaFen.GUI.Game.Instance.SetScore(500);
-            // when the animation finishes remove this element
-            TweenFactory.Tween("BarbedWire", 0f, 2f, 2f, TweenScaleFunctions.Linear,
+            // when the animation finishes remove this element (keyed by this wire, so breaking
+            // another one does not stop it)
+            TweenFactory.Tween(gameObject, 0f, 2f, 2f, TweenScaleFunctions.Linear,
                 (t) => {
                     if (t.CurrentValue > 0.5f) {
                         SpriteRenderer.enabled = false;

@@ -44,9 +44,12 @@ public class MadDonkey : MonoBehaviour
         AudioSource.clip = Call;
         AudioSource.Play();
 
-        // After the 1 s call sound, switches to the looping run sound.
+        // After the 1 s call sound, switches to the looping run sound, unless the wall was hit
+        // first (its sound plays then).
         TweenFactory.Tween("Donkey call", 0, 1f, 1.0f, TweenScaleFunctions.Linear, null, (t) =>
         {
+            if (!Trigger.active)
+                return;
             AudioSource.clip = Run;
             AudioSource.loop = true;
             AudioSource.Play();

@@ -87,8 +87,8 @@ public class MainMenu : MonoBehaviour
         // no link call runs here.
         FBLInk.isOn = PlayerPrefs.HasKey("link_provider_facebook");
 
-        // The callbacks set isOn again, which fires this listener once more with the same value
-        // and starts another Link or Unlink request.
+        // A failed request turns the toggle back without notifying, so it starts no other Link or
+        // Unlink request.
         FBLInk.onValueChanged.AddListener(status =>
         {
             LoaderDialog.active = true;
@@ -100,7 +100,7 @@ public class MainMenu : MonoBehaviour
                     FBLInk.isOn = true;
                 }, o =>
                 {
-                    FBLInk.isOn = false;
+                    FBLInk.SetIsOnWithoutNotify(false);
                     LoaderDialog.active = false;
                 });
             }
@@ -112,7 +112,7 @@ public class MainMenu : MonoBehaviour
                     LoaderDialog.active = false;
                 }, o =>
                 {
-                    FBLInk.isOn = true;
+                    FBLInk.SetIsOnWithoutNotify(true);
                     LoaderDialog.active = false;
                 });
             }
@@ -193,17 +193,17 @@ public class MainMenu : MonoBehaviour
 
     public void OnSoundChange()
     {
-        // Converts the linear 0-1 slider to decibels: 0.5 gives about -13.9 dB; a value of 0 gives
+        // Converts the linear 0-1 slider to decibels: 0.5 gives about -6 dB; a value of 0 gives
         // negative infinity.
-        AudioMixer.SetFloat("Sound", Mathf.Log(SoundSlider.value) * 20);
-        AudioMixer.SetFloat("UI", Mathf.Log(SoundSlider.value) * 20);
+        AudioMixer.SetFloat("Sound", Mathf.Log10(SoundSlider.value) * 20);
+        AudioMixer.SetFloat("UI", Mathf.Log10(SoundSlider.value) * 20);
         DataSlot.Current().SoundVol = SoundSlider.value;
         DataSlot.Save();
     }
 
     public void OnMusicChange()
     {
-        AudioMixer.SetFloat("Music", Mathf.Log(MusicSlider.value) * 20);
+        AudioMixer.SetFloat("Music", Mathf.Log10(MusicSlider.value) * 20);
         DataSlot.Current().MusicVol = MusicSlider.value;
         DataSlot.Save();
     }

@@ -57,10 +57,10 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
         this.Effect.active      =   false;
         this.SpriteRenderer.enabled  =   true;
         this.TimeTravelCounter  =   0;
-        // Random.Range with ints excludes 100, so values run 0 to 99. The <= test makes
-        // Probability 50 hit 51 times out of 100, and 100 always hits.
+        // Random.Range with ints excludes 100, so values run 0 to 99. The < test makes
+        // Probability 50 hit 50 times out of 100, 100 always hit and 0 never.
         int roma                =   Random.Range(0, 100);
-        if (roma <= this.Probability)
+        if (roma < this.Probability)
         {
             this.WillHit    =   true;
         }

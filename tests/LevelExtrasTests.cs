@@ -340,7 +340,7 @@ namespace Game.Tests
             var cam = Camera.main;
             Do("wait 3.5");
             Assert.Equal(-20, cam.transform.position.x, 0.5);   // on Player 1
-            Assert.True(cam.orthographicSize > 6.5f);             // zooming out towards MinZoom (8)
+            Assert.True(cam.orthographicSize < 5.5f);             // a human turn zooms in towards MaxZoom (4)
             int panOver = 0;
             Camera2D.Instance.PanOverEvent += () => panOver++;
 

@@ -43,8 +43,8 @@ namespace Game.Tests
             PlayerRun.Do("wait 0.02", "click Canvas/Settings", "wait 0.02",
                 "slide Canvas/Settings Dialog/Sound 0.5", "slide Canvas/Settings Dialog/Music 0.25",
                 "click Canvas/Settings Dialog/Vibration");
-            Assert.Equal(20 * Math.Log(0.5), Mixer("Sound"), 3);
-            Assert.Equal(20 * Math.Log(0.5), Mixer("UI"), 3);
+            Assert.Equal(20 * Math.Log10(0.5), Mixer("Sound"), 3);
+            Assert.Equal(20 * Math.Log10(0.5), Mixer("UI"), 3);
 
             PlayerRun.Restart("Main Menu");
             var output = PlayerRun.Do("wait 0.02", "tree Canvas/Settings Dialog");
@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Contains("Sound [Slider 0.5]", output);
             Assert.Contains("Music [Slider 0.25]", output);
             Assert.Contains("Vibration [Toggle off]", output);
-            Assert.Equal(20 * Math.Log(0.25), Mixer("Music"), 3);
+            Assert.Equal(20 * Math.Log10(0.25), Mixer("Music"), 3);
         }
 
         [Fact]

@@ -123,10 +123,9 @@ namespace BeltaFen
             {
                 if (ZoomCMD.Equals(ZOOM_CMD.ZOOM_OUT))
                 {
-                    // ZOOM_OUT lerps toward MaxZoom but stops only on an exact match with MinZoom,
-                    // and ZOOM_IN does the reverse. With the default values the command therefore
-                    // stays active.
-                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MaxZoom, ZoomTime * Time.deltaTime);
+                    // ZOOM_OUT lerps toward MinZoom (the wider view) and ZOOM_IN toward MaxZoom;
+                    // each stops on an exact match with its own limit.
+                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MinZoom, ZoomTime * Time.deltaTime);
 
                     if (Cam.orthographicSize == MinZoom)
                     {
@@ -135,7 +134,7 @@ namespace BeltaFen
                 }
                 else
                 {
-                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MinZoom, ZoomTime * Time.deltaTime);
+                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MaxZoom, ZoomTime * Time.deltaTime);
 
                     if (Cam.orthographicSize == MaxZoom)
                     {
@@ -180,8 +179,9 @@ namespace BeltaFen
                 Game.Instance.HideAllIcon();
 
                 // Remembers what was being followed so it can be restored after the drag; the
-                // queue is not overwritten while the camera is already on PanObject.
-                if(!FollowObj.Equals(PanObject))
+                // queue is not overwritten while the camera is already on PanObject. FollowObj may
+                // be null after Unfollow.
+                if(!PanObject.Equals(FollowObj))
                 {
                     FollowObjectOnQueue = FollowObj;
                 }

@@ -245,7 +245,7 @@ namespace UnityEngine
         }
 
         // OnDisable for what was enabled, OnDestroy for what was awake, then the objects are gone.
-        static void DestroyNow(GameObject go)
+        internal static void DestroyNow(GameObject go)
         {
             if (go.destroyed) return;
             if (go.activeInHierarchy) Deactivate(go);

@@ -17,6 +17,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
         public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
+        // A GameObject goes with its children at once (Unity waits for the frame's end); another object is only marked.
+        public static void Destroy(Object obj) { if (obj is GameObject go) Engine.DestroyNow(go); else obj.destroyed = true; }
 
         public static bool operator ==(Object a, Object b)
         {

@@ -71,7 +71,7 @@ namespace BeltaFen.GUI
 
         /// <summary>
         /// The try/catch covers the case where nothing is active: GetActive returns null, and
-        /// LastSelectedIcon keeps its previous value.
+        /// LastSelectedIcon is cleared, so a name left from before a deselection does not block it.
         /// </summary>
         public void SetActive(string icon, bool disable_animation)
         {
@@ -79,7 +79,7 @@ namespace BeltaFen.GUI
             {
                 LastSelectedIcon = this.GetActive().Icon;
             }
-            catch (Exception) { }
+            catch (Exception) { LastSelectedIcon = null; }
 
             // Turns off camera dragging whenever Move is requested, even if the early return below
             // then fires.

@@ -38,8 +38,8 @@ namespace BeltaFen.PlayFab {
 
         /// <summary>
         /// The object survives scene loads, and only the first instance becomes Instance, which the
-        /// Anonymous provider reads its settings from. Auto-login starts here, before Start has
-        /// registered the USER_IS_LOGGED handler.
+        /// Anonymous provider reads its settings from; the copy a later load of the scene brings is
+        /// destroyed. Auto-login starts here, before Start has registered the USER_IS_LOGGED handler.
         /// </summary>
         private void Awake()
 		{
@@ -48,6 +48,11 @@ namespace BeltaFen.PlayFab {
 			if (Instance == null)
 			{
 				Instance = this;
+			}
+			else
+			{
+				Destroy(this.gameObject);
+				return;
 			}
 			
 			if (Settings.AutoLogin == true) {

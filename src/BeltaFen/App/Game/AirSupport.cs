@@ -45,10 +45,9 @@ namespace BeltaFen.App.Game
 
         public bool CallOrNot()
         {
-            // The int Range excludes 101, so _rand is 0..100 and the odds are (Chance+1)/101.
-            // Chance 30 gives 31/101, Chance 100 always succeeds, and Chance 0 still succeeds 1
-            // time in 101.
-            var _rand = UnityEngine.Random.Range(0, 101);
+            // The int Range excludes 101, so _rand is 1..100 and the odds are Chance/100.
+            // Chance 30 gives 30/100, Chance 100 always succeeds, and Chance 0 never does.
+            var _rand = UnityEngine.Random.Range(1, 101);
             if (_rand <= Chance)
             {
                 return true;
@@ -125,8 +124,9 @@ namespace BeltaFen.App.Game
 
             if (!DropFlag)
             {
-                // OpenDoorFlag limits the door trigger to once per flight.
-                if ((DropTarget.x - OpenDoorBefore) > DropPoint.transform.position.x && !OpenDoorFlag)
+                // The plane flies toward lower x: the door opens OpenDoorBefore units before the
+                // drop point reaches the target. OpenDoorFlag limits it to once per flight.
+                if ((DropTarget.x + OpenDoorBefore) > DropPoint.transform.position.x && !OpenDoorFlag)
                 {
                     Animator.SetTrigger("Open Door");
                     OpenDoorFlag = true;

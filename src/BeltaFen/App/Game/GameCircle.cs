@@ -101,11 +101,11 @@ namespace BeltaFen.App.Game
 
         private void Start()
         {
-            // The mixer works in decibels: 20*ln(v) turns a 0..1 slider into dB, e.g. 0.5 gives
-            // about -13.9. A stored volume of 0 gives negative infinity.
-            Settings.AudioMixer.SetFloat("Sound", Mathf.Log(DataSlot.Current().SoundVol) * 20);
-            Settings.AudioMixer.SetFloat("UI", Mathf.Log(DataSlot.Current().SoundVol) * 20);
-            Settings.AudioMixer.SetFloat("Music", Mathf.Log(DataSlot.Current().MusicVol) * 20);
+            // The mixer works in decibels: 20*log10(v) turns a 0..1 slider into dB, e.g. 0.5 gives
+            // about -6. A stored volume of 0 gives negative infinity.
+            Settings.AudioMixer.SetFloat("Sound", Mathf.Log10(DataSlot.Current().SoundVol) * 20);
+            Settings.AudioMixer.SetFloat("UI", Mathf.Log10(DataSlot.Current().SoundVol) * 20);
+            Settings.AudioMixer.SetFloat("Music", Mathf.Log10(DataSlot.Current().MusicVol) * 20);
 
             if (Tutorial)
             {

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace BeltaFen.App.Game
 {
     /// <summary>
-    /// Spawns runners in waves and decides the result when all have been spawned and the last one
-    /// is gone.
+    /// Spawns runners in waves and decides the result when all have been spawned and every one has
+    /// died or crossed.
     /// </summary>
     public class MexicanController : MonoBehaviour
     {
@@ -81,13 +81,11 @@ namespace BeltaFen.App.Game
 
                 if (AirSupport.Instance.StopTime)
                     return;
-                // Spawning is finished; the round ends only once the last spawned runner has left
+                // Spawning is finished; the round ends only once every spawned runner has left
                 // play, whether it died or crossed.
                 if (TotalCreatedMexicans >= TotalMexicans)
                 {
-                    // Only the last runner is checked, so any earlier one still in play does not
-                    // delay the end.
-                    if (!LastMexican.active)
+                    if (TotalMexicansPassBorder + TotalMexicansDie >= TotalCreatedMexicans)
                     {
                         gameObject.active = false;
                     }
@@ -134,7 +132,6 @@ namespace BeltaFen.App.Game
 
         public void PassBorder(GameObject _mexican)
         {
-            // Releasing to the pool disables the runner, which is what LastMexican.active checks.
             TotalMexicansPassBorder++;
             ObjectPoolManager.Instance.Release(_mexican);
             if (MexicanEvent != null)

@@ -139,10 +139,10 @@ namespace BeltaFen.App.Game
                 }
             }
             
-            // An empty first team means the other side won; with Team_1_Play_First off, which team
-            // is "first" is random, so the winner name follows whichever list is empty.
+            // An empty team means the other side won. With Team_1_Play_First off either team may be
+            // "first", so the winner is named by which team is empty.
             if (firstHand.Count < 1 || secondHand.Count < 1) {
-                if (firstHand.Count < 1)
+                if (Team1.Count < 1)
                 {
                     GameCircle.Instance.OnGameOver("CPU");
                 }
@@ -281,12 +281,13 @@ namespace BeltaFen.App.Game
         }
 
         /// <summary>
-        /// Decrements only positive counters, so SkipTurn never goes below zero.
+        /// Decrements only positive counters, so SkipTurn never goes below zero, and each player once,
+        /// at its first entry, although ping-pong order may list it several times.
         /// </summary>
         private static void EndTurn()
         {
             for (int i = 0; i < PlayerOrderList.Players.Count; i++) {
-                if (PlayerOrderList.Players[i].SkipTurn > 0) {
+                if (PlayerOrderList.Players[i].SkipTurn > 0 && PlayerOrderList.Players.IndexOf(PlayerOrderList.Players[i]) == i) {
                     PlayerOrderList.Players[i].SkipTurn--;
                 }
             }

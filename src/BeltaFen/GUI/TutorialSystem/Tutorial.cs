@@ -181,9 +181,11 @@ namespace BeltaFen.GUI.TutorialSystem
                 Camera2D.Focus(_target);
             }
 
-            // When the hole is already over the target, it is not hidden again and does not blink.
+            // When the hole is already over the target, it does not blink; it is only shown, in case
+            // a task without focus hid it.
             if(Hole.transform.position == worldToUISpace(Canvas, _target.transform.position + TaskManager.CurrentTask.FocusOffet))
             {
+                HoleScript.CutOff = 0;
                 return;
             }
 

@@ -91,12 +91,12 @@ namespace BeltaFen.App.Game.Props
             }
             
             if (collision.gameObject.layer == 25) {
-                // Layer 25 forces an instant explosion and changes the public field itself, so the
-                // fuse stays off for later reuses from the pool.
-                ExplodeAfterSec = 0f;
+                // Layer 25 forces an instant explosion. The fuse of this flight is spent (100, as in
+                // Update), and OnEnable arms it again from ExplodeAfterSec for the next use.
+                ExplodeAfterSecCounter = 100f;
             }
 
-            if (ExplodeAfterSec > 0f) {
+            if (ExplodeAfterSec > 0f && collision.gameObject.layer != 25) {
                 return;
             }
             

@@ -171,6 +171,8 @@ namespace BeltaFen.App.Game.Props
             }
 
             Explosion();
+            // The fuse is spent, so Update does not burst the shell that has already exploded.
+            ExplodeAfterSecCounter = 100f;
 
             // This path waits the configured delay between turns instead of the fixed 2.5 s.
             TweenFactory.Tween(

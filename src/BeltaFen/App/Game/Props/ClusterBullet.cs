@@ -73,8 +73,9 @@ namespace BeltaFen.App.Game.Props
         private void OnTriggerEnter2D(Collider2D collision)
         {
 
-            // Unlaunched bullets overlap the shell, so their triggers are ignored until Shoot.
-            if (!Launch)
+            // Unlaunched bullets overlap the shell, so their triggers are ignored until Shoot, and
+            // a bullet that has exploded does not explode again.
+            if (!Launch || DestroyAfter)
             {
                 return;
             }

@@ -80,24 +80,23 @@ namespace BeltaFen.App.Game.Props
                     if (this.OnRadar.collider.gameObject.layer == 11) 
 		                continue;
 
-		            // The first layer 14 hit without this tag ends the whole scan for this frame,
-		            // and later rays are not tried.
+		            // A layer 14 hit without this tag is not a target, so the next ray is tried.
 		            if (!this.OnRadar.transform.tag.Contains("Tramp's Weapon")) 
-		                return;
+		                continue;
 
-		            // No return after the call, so a later ray can hit again and restart the
-		            // launch on another target in the same frame.
+		            // The first target found is chased, and the scan stops there.
 		            this.PrepairForShoot(this.OnRadar.collider.gameObject);
+		            break;
 		        }
 		    }
 
-            // Follow is dereferenced here before it is checked for null. The branch order matters
-            // because a destroyed target must reach the null branches.
-            if (this.FollowFlag && !this.Follow.active)
+            // Follow is checked for null before it is dereferenced, so a destroyed target reaches
+            // the null branch.
+            if (this.FollowFlag && this.Follow == null)
             {
                 this.Explosion();
             }
-            else if (this.FollowFlag && this.Follow == null)
+            else if (this.FollowFlag && !this.Follow.active)
             {
                 this.Explosion();
             }
@@ -111,13 +110,13 @@ namespace BeltaFen.App.Game.Props
         // --------------------------------------------------------------------
         private void FixedUpdate()
         {
-            if (this.FollowFlag && this.Follow.active)
+            if (this.FollowFlag && this.Follow != null && this.Follow.active)
             {
 
                 Vector3 direction = this.Follow.transform.position - this.Rocket.gameObject.transform.position;
-                // Vector3.Angle is unsigned (0 to 180), so a target below the rocket gets the same
-                // angle as its mirror image above.
-                float angle = Vector3.Angle(direction, Vector3.right);
+                // Atan2 gives the signed angle (-180 to 180), so a target below the rocket is faced
+                // too.
+                float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
                 Quaternion target = Quaternion.AngleAxis(angle, Vector3.forward);
                 // Time.deltaTime * 100 is about 2 at a 0.02 s fixed step, which clamps Slerp to 1,
                 // so the rotation snaps to the target at once.
@@ -199,7 +198,7 @@ namespace BeltaFen.App.Game.Props
         public void PrepairForShoot(GameObject _follow)
         {
             this.Rocket.active = true;
-            this.Rocket.transform.rotation = Quaternion.EulerAngles(0, 0, 90);
+            this.Rocket.transform.rotation = Quaternion.Euler(0, 0, 90);
             // The rocket rises over 0.2 s in local space before homing begins. Shoot sets
             // FollowFlag only when the rise completes.
             TweenFactory.Tween("S400_start", RocketDeactivatePosition, RocketActivatePosition, 0.2f, TweenScaleFunctions.Linear, (t) =>

@@ -98,9 +98,9 @@ namespace BeltaFen.App.Game.Players.Components
             if (!Active)
                 return;
 
-            // Ceil turns any positive axis value into 1. Negative values above -1, such as -0.3,
-            // round to 0.
-            Move = Mathf.Ceil(Input.GetAxisRaw("Horizontal"));
+            // Round turns the axis into -1, 0 or 1 alike on both sides: a tilt past half way moves
+            // at full speed.
+            Move = Mathf.Round(Input.GetAxisRaw("Horizontal"));
             Jump = Input.GetAxisRaw("Vertical") == 1 ? true : false;
 
             if (OverrideMove != 0.0f)
