@@ -134,14 +134,20 @@ namespace Game.Tests
 
         // --- 16: runners ---
 
-        [Fact]
-        public void Job16_RunnersCrossForScoreAndDieAtTheWallAndTheRoundIsWonWithTheSlotsGreenCard()
+        // Two runners from "Start Point" at x = 8 (2 s from the border), the second `pause` s after the first; one green card.
+        static MexicanController TwoRunnersAndAGreenCard(float pause)
         {
             PlayerRun.Start("Level 1-0");
             Round(2, 8);
-            GameCircle.Instance.LevelSettings.PauseBetweenMexicans = 1;
+            GameCircle.Instance.LevelSettings.PauseBetweenMexicans = pause;
             DataSlot.Current().GreenCard = 1;
-            var controller = MexicanController.Instance;
+            return MexicanController.Instance;
+        }
+
+        [Fact]
+        public void Job16_RunnersCrossForScoreAndDieAtTheWallAndTheRoundIsWonWithTheSlotsGreenCard()
+        {
+            var controller = TwoRunnersAndAGreenCard(1);
 
             Do("wait 4.9");
             Assert.Equal(0, controller.TotalCreatedMexicans);
@@ -162,6 +168,20 @@ namespace Game.Tests
             Assert.Contains("GUI/Game Info/Col 2/Back/Total: 0", end);
             Assert.Contains("GUI/WinDialog/Win/Title: LEVEL COMPLETE", end);   // 1 crossed + 1 green card = quota 2
             Assert.DoesNotContain("GAME OVER", end);
+        }
+
+        // The round is decided when every runner has left play: the last one dying first does not end it.
+        [Fact]
+        public void TheRoundWaitsForAnEarlierRunnerStillOnItsWayToTheBorder()
+        {
+            var controller = TwoRunnersAndAGreenCard(0.2f);
+            Do("wait 5.1");   // the first one has come
+            Commands.Find("Mexican Controller/Start Point").transform.position = new Vector3(-44, 0.1f, 0);   // the second, on the left border
+            WaitFor(() => controller.TotalMexicansDie == 1, 1);
+            Assert.Equal(0, controller.TotalMexicansPassBorder);
+
+            WaitFor(() => Commands.Find("GUI/WinDialog").activeSelf, 3);   // 1 crossed + 1 green card = quota 2
+            Assert.False(Commands.Find("GUI/GameOverDialog").activeSelf);
         }
 
         // The S400 stands on the runners' path: one that walks into it (layer 31) dies.
@@ -261,6 +281,21 @@ namespace Game.Tests
             Assert.Equal(scene, Engine.ActiveScene);
             Assert.Contains(shown, after);
             Assert.DoesNotContain("GAME OVER", after);
+        }
+
+        // With Team_1_Play_First off each death draws the order anew: the CPU drawn first does not turn the loss into a win.
+        [Fact]
+        public void AllHumansDeadIsGameOverAlsoWhenTheCpuIsDrawnToPlayFirst()
+        {
+            PlayerRun.Start("Level 1-0");
+            Do("wait 3.1");
+            GameCircle.Instance.Settings.Team_1_Play_First = false;
+
+            Rolled(new Dice(1), () => { Human("Player 1").DecreaseHealth(100); Human("Player 2").DecreaseHealth(100); return 0; });
+
+            var over = Do("show");
+            Assert.Contains("GUI/GameOverDialog/Title: GAME OVER", over);
+            Assert.DoesNotContain("LEVEL COMPLETE", over);
         }
 
         // A lost round leaves timeScale at 0; the menu's animator runs in unscaled time, so its dialogs still open and close.

@@ -87,6 +87,24 @@ namespace Game.Tests
             Assert.Equal(100, Human("Player 2").Health);
         }
 
+        // The radar's rocket (layer 25) downs a Trump cluster bomb whose fuse its first bounce started: it explodes once, no burst follows.
+        [Fact]
+        public void Job13_ACpuClusterBombDownedByTheS400AfterItsBounceExplodesWithoutABurst()
+        {
+            Level();
+            HumansUnhurt();
+            Do("wait 3.1", "click GUI/Icons Holder/S400");
+            WaitFor(() => Current == "Player 2", 15);
+            var shell = ObjectPoolManager.Instance.Acquire("Trump Cluster Bomb", new Vector3(-8, 3, 0), Quaternion.identity).transform;   // as Donald's shot
+            Do("wait 1");   // bounced: the 2 s fuse runs
+
+            Commands.Find("GameCircle/S400 Position/S400").GetComponent<S400>().PrepairForShoot(shell.Find("Engine").gameObject);   // as the radar does
+            WaitFor(() => shell.Find("Damage Area").gameObject.activeSelf, 1);
+            Do("wait 0.1");
+            Assert.False(shell.Find("Explosion").gameObject.activeSelf);
+            Assert.False(shell.Find("Engine/Bullet 1/Tail").gameObject.activeSelf);
+        }
+
         // SpecialWeaponSkipTurn: a hit (Probability 100) makes Donald eat (a pepper sends him to the WC for 4 turns,
         // a tortilla keeps him 2), a miss (-1) ends the turn; the next human turn keeps both icons off while he skips.
         [Theory]
@@ -249,6 +267,9 @@ namespace Game.Tests
             Assert.Equal(x, runner.position.x);
             Assert.Equal(counters, Do("show").Split('\n').Where(l => l.StartsWith("Wall/")));
 
+            var plane = Commands.Find("Air Support/Plane").GetComponent<Animator>();
+            WaitFor(() => plane.GetBool("Open Door"), 3);
+            Assert.Empty(InPlay("Parachute"));   // the door opens before the drop
             WaitFor(() => InPlay("Parachute").Length == 1, 3);
             Assert.Equal(-20, InPlay("Parachute")[0].transform.position.x);
             Do("wait 1.9");
@@ -387,6 +408,20 @@ namespace Game.Tests
             Assert.True(wire.activeSelf);
             Assert.StartsWith("Barbed Wire (inactive)\n", Do("wait 2.1", "tree Barbed Wire"));
             Assert.Contains("GUI/Game Info/Col 2/Score: SCORE: 500\n", Do("show"));
+        }
+
+        // Each wire is removed on its own: a second wire broken within the first one's two seconds goes too.
+        [Fact]
+        public void Job26_TwoWiresBrokenTogetherBothDisappear()
+        {
+            Level();
+            var wires = new[] { Commands.Find("Barbed Wire"), UnityEngine.Object.Instantiate(Commands.Find("Barbed Wire")) };
+            Do("wait 3.1", "click GUI/Icons Holder/Peach", "drag " + P1Aim + " -20 1 -20.2 -1.6");
+            WaitFor(() => wires.All(w => w.transform.Find("Effect").gameObject.activeSelf), 4);
+            Assert.Contains("GUI/Game Info/Col 2/Score: SCORE: 1000\n", Do("show"));
+
+            Do("wait 2.1");
+            Assert.All(wires, w => Assert.False(w.activeSelf));
         }
 
         // --- 27: clouds ---

@@ -83,6 +83,7 @@ namespace Game.Tests
             PlayerRun.Do("wait 0.1");
 
             Assert.DoesNotContain("(disabled)", PlayerRun.Do("scene Main Menu", "tree Canvas/Score Button"));
+            Assert.Single(Engine.Roots, r => r.name == "AuthManager");   // the kept one; the scene's copy is gone
         }
 
         [Fact]
@@ -113,6 +114,20 @@ namespace Game.Tests
             Assert.Contains("[Toggle off]", after);
             Assert.Contains("Loader Dialog (inactive)", after);
             Assert.False(PlayerPrefs.HasKey("link_provider_facebook"));
+        }
+
+        // A failed unlink turns the toggle back on without a new link request, so nothing goes on flipping it.
+        [Fact]
+        public void AFailedUnlinkTurnsTheToggleBackOnAndAsksForNothingMore()
+        {
+            PlayerRun.Start("Main Menu");
+            PlayerRun.Do("wait 0.1", "click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1");
+            PlayFabClientAPI.ForgetAllCredentials();   // the session is gone: the unlink call fails
+
+            PlayerRun.Do("click " + FacebookToggle, "wait 0.1");
+            for (int frame = 0; frame < 20; frame++)
+                Assert.Contains("[Toggle on]", PlayerRun.Do("wait 0.0167", "tree " + FacebookToggle));
+            Assert.True(PlayerPrefs.HasKey("link_provider_facebook"));
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace Game.Tests
 
         /// <summary>
         /// "Level 1-0" with one wind for every turn and no air support unless a test calls it, so a shot's path and the
-        /// turn order do not depend on chance (CallOrNot succeeds when a draw of 0..100 is at most Chance).
+        /// turn order do not depend on chance (CallOrNot succeeds when a draw of 1..100 is at most Chance).
         /// </summary>
         public static void Level(float wind = 0)
         {
