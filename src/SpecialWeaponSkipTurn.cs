@@ -58,7 +58,7 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
         this.SpriteRenderer.enabled  =   true;
         this.TimeTravelCounter  =   0;
         // Random.Range with ints excludes 100, so values run 0 to 99. The < test makes
-        // Probability 50 hit 50 times out of 100, 100 always hit and 0 never.
+        // Probability 50 hit 50 times out of 100; 100 always hits and 0 never does.
         int roma                =   Random.Range(0, 100);
         if (roma < this.Probability)
         {

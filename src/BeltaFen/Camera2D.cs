@@ -123,8 +123,9 @@ namespace BeltaFen
             {
                 if (ZoomCMD.Equals(ZOOM_CMD.ZOOM_OUT))
                 {
-                    // ZOOM_OUT lerps toward MinZoom (the wider view) and ZOOM_IN toward MaxZoom;
-                    // each stops on an exact match with its own limit.
+                    // ZOOM_OUT lerps toward MinZoom (the wider view) and ZOOM_IN toward MaxZoom.
+                    // The command clears on an exact match with that limit; until then it holds
+                    // the view there, and the next command replaces it.
                     Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MinZoom, ZoomTime * Time.deltaTime);
 
                     if (Cam.orthographicSize == MinZoom)
