@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
 using Facebook.Unity;
-using UnityEngine;
 
 namespace BeltaFen.PlayFab.Provider.Link
 {
@@ -41,13 +40,6 @@ namespace BeltaFen.PlayFab.Provider.Link
 
         public Facebook Unlink()
         {
-            // Nothing is linked on this device (a link that failed), so there is nothing to undo.
-            if (!PlayerPrefs.HasKey("link_provider_facebook"))
-            {
-                this.success_event();
-                return this;
-            }
-
             PlayFabClientAPI.UnlinkFacebookAccount(new UnlinkFacebookAccountRequest(), result =>
             {
                 AuthManager.Instance.Settings.LinkAccont.Unlink("Facebook");
