@@ -1,4 +1,4 @@
-// The player's typed commands: they stand in for the touches and clicks of a Unity player (see PLAN.md).
+// The player's typed commands: they stand in for the touches and clicks of a Unity player (see README.md).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -15,7 +15,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// The end of a level's turns and rounds (PLAN.md 14, 16, 22, 23, 25) through the level scenes and the player's
+    /// The end of a level's turns and rounds through the level scenes and the player's
     /// commands: the CPU's turn, the runners, the win and game-over dialogs and the in-game map.
     /// </summary>
     public class LevelEndTests
@@ -52,7 +52,7 @@ namespace Game.Tests
         // --- 14: the CPU's turn ---
 
         [Fact]
-        public void Job14_AfterAHotPepperTheCpuSkipsInTheWcThenWalksHomeAndShootsATrumpWeaponOnPali()
+        public void AfterAHotPepperTheCpuSkipsInTheWcThenWalksHomeAndShootsATrumpWeaponOnPali()
         {
             PlayerRun.Start("Level 1-0");
             AirSupport.Instance.Chance = 0;
@@ -145,7 +145,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job16_RunnersCrossForScoreAndDieAtTheWallAndTheRoundIsWonWithTheSlotsGreenCard()
+        public void RunnersCrossForScoreAndDieAtTheWallAndTheRoundIsWonWithTheSlotsGreenCard()
         {
             var controller = TwoRunnersAndAGreenCard(1);
 
@@ -202,7 +202,7 @@ namespace Game.Tests
         [Theory]
         [InlineData("Level 1-0", 1, "Next")]
         [InlineData("Level 6-2", 18, "Exit")]
-        public void Job22_WinDialogCountsSavesSubmitsThenNextOpensTheMapOrExitGoesToTheMenu(string scene, int id, string button)
+        public void WinDialogCountsSavesSubmitsThenNextOpensTheMapOrExitGoesToTheMenu(string scene, int id, string button)
         {
             PlayerRun.Start("Main Menu");
             Do("wait 0.1", "scene " + scene);   // logged in from the menu
@@ -269,7 +269,7 @@ namespace Game.Tests
         [Theory]
         [InlineData("Retry", "Level 1-0", "GUI/Intro/Dialog/Intro: LEVEL 1")]
         [InlineData("Main Menu", "Main Menu", "Canvas/Score: Score: 0")]
-        public void Job23_GameOverDialogRetriesTheLevelOrGoesBackToTheMenu(string button, string scene, string shown)
+        public void GameOverDialogRetriesTheLevelOrGoesBackToTheMenu(string button, string scene, string shown)
         {
             LoseByOneIntoTheWall();
             var over = Do("show");
@@ -321,7 +321,7 @@ namespace Game.Tests
         [InlineData("Level 1-2", "  Map 1 img=level1-2\n    Image 1\n    Image 2\n    Image 3\n    Current Level\n      Text \"3\"\n",
             "  Map 1 img=level1-3\n    Image 1 tint=1,1,0.4\n    Image 2 tint=1,1,0.4\n    Image 3 tint=1,1,0.4\n    Current Level (inactive)\n      Text \"3\"\n    Firework\n" +
             "  Map 2 img=level2-0\n    Image 1\n    Image 2\n    Image 3\n    Current Level\n      Text \"4\"\n", "Level 2-0")]
-        public void Job25_InGameMapMarksTheLevelAnimatesToTheNextAndLoadsIt(string scene, string marked, string animated, string next)
+        public void InGameMapMarksTheLevelAnimatesToTheNextAndLoadsIt(string scene, string marked, string animated, string next)
         {
             PlayerRun.Start(scene);
             WinByOneCrossing();

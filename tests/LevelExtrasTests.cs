@@ -13,7 +13,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// A level's extras (PLAN.md jobs 13, 17, 18, 19, 20, 26, 27) through "Level 1-0" as the player builds it and the
+    /// A level's extras through "Level 1-0" as the player builds it and the
     /// player's commands: special weapons, wall blocks, air support and crates, coins, camera, barbed wire, clouds.
     /// </summary>
     public class LevelExtrasTests
@@ -34,7 +34,7 @@ namespace Game.Tests
         // --- 13: special weapons ---
 
         [Fact]
-        public void Job13_TheCatapultStandsAtItsPlaceLaunchesTheRunnerThatBoardsItAndIsDestroyedAfterMaxUse()
+        public void TheCatapultStandsAtItsPlaceLaunchesTheRunnerThatBoardsItAndIsDestroyedAfterMaxUse()
         {
             Level();
             Prefab<Catapult>("Catapult").MaxUse = 1;
@@ -63,7 +63,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job13_TheS400ShootsDownTheCpusShotAboveItAndIsDestroyedAfterMaxUse()
+        public void TheS400ShootsDownTheCpusShotAboveItAndIsDestroyedAfterMaxUse()
         {
             Level();
             var s400 = Commands.Find("GameCircle/S400 Position/S400");
@@ -89,7 +89,7 @@ namespace Game.Tests
 
         // The radar's rocket (layer 25) downs a Trump cluster bomb whose fuse its first bounce started: it explodes once, no burst follows.
         [Fact]
-        public void Job13_ACpuClusterBombDownedByTheS400AfterItsBounceExplodesWithoutABurst()
+        public void ACpuClusterBombDownedByTheS400AfterItsBounceExplodesWithoutABurst()
         {
             Level();
             HumansUnhurt();
@@ -111,7 +111,7 @@ namespace Game.Tests
         [InlineData("Hotpepper", "Bullet HotPepper", 100, 4, "Donald Point", true)]
         [InlineData("Tortilla", "Bullet Tortila", 100, 2, "Team 2", true)]
         [InlineData("Tortilla", "Bullet Tortila", -1, 0, "Team 2", false)]
-        public void Job13_HotPepperAndTortillaFlyToDonaldAHitMakesHimEatAndSkipAMissEndsTheTurn(string icon, string prefab, int probability, int skip, string donaldUnder, bool iconsOff)
+        public void HotPepperAndTortillaFlyToDonaldAHitMakesHimEatAndSkipAMissEndsTheTurn(string icon, string prefab, int probability, int skip, string donaldUnder, bool iconsOff)
         {
             Level();
             Prefab<SpecialWeaponSkipTurn>(prefab).Probability = probability;
@@ -135,7 +135,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job13_TheMadDonkeyRunsFromTheStartKicksTheWallAndEndsTheTurnAtTheNextBorder()
+        public void TheMadDonkeyRunsFromTheStartKicksTheWallAndEndsTheTurnAtTheNextBorder()
         {
             Level();
             Prefab<ConstantForce2D>("Mad Donkey").force = new Vector2(8, 0);   // a quicker donkey
@@ -162,7 +162,7 @@ namespace Game.Tests
         // --- 17: wall blocks ---
 
         [Fact]
-        public void Job17_HitBlocksCountDownOnTheirCountersLowerOnesLongerTheTopOneGoesAndTheBlocksAboveFall()
+        public void HitBlocksCountDownOnTheirCountersLowerOnesLongerTheTopOneGoesAndTheBlocksAboveFall()
         {
             Level();
             var wall = Wall.Instance;
@@ -201,7 +201,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_ABlockAlreadyCountingDownIsNotQueuedAgainByTheNextBlast()
+        public void ABlockAlreadyCountingDownIsNotQueuedAgainByTheNextBlast()
         {
             Level();
             HumansUnhurt();
@@ -218,7 +218,7 @@ namespace Game.Tests
         // Wall.AddNewBlock, as the CPU's repair calls it: blocks go to the shorter column (right on a tie), dropped at
         // that column's new-block point and stacked above each other, until both columns are full.
         [Fact]
-        public void Job17_RepairFillsTheShorterColumnFirstFromItsNewBlockPointUntilBothAreFull()
+        public void RepairFillsTheShorterColumnFirstFromItsNewBlockPointUntilBothAreFull()
         {
             Level();
             var wall = Wall.Instance;
@@ -246,7 +246,7 @@ namespace Game.Tests
         // --- 18: air support ---
 
         [Fact]
-        public void Job18_AfterATurnThePlaneDropsACrateOverThePlayersEverythingWaitsAndTheOpenedCrateGivesItsReward()
+        public void AfterATurnThePlaneDropsACrateOverThePlayersEverythingWaitsAndTheOpenedCrateGivesItsReward()
         {
             Level();
             AirSupport.Instance.Chance = 100;
@@ -290,7 +290,7 @@ namespace Game.Tests
         [InlineData("Bomb")]
         [InlineData("ClusterBomb")]
         [InlineData("Health")]
-        public void Job18_ACrateGivesTheRewardWhoseWeightAloneIsSet(string item)
+        public void ACrateGivesTheRewardWhoseWeightAloneIsSet(string item)
         {
             Level();
             var crate = Prefab<Parachute>("Parachute");
@@ -324,7 +324,7 @@ namespace Game.Tests
         // --- 19: coins ---
 
         [Fact]
-        public void Job19_ACoinPopsUpFadesOverItsLifeThenCountsInTheHudAndTheSavedSlot()
+        public void ACoinPopsUpFadesOverItsLifeThenCountsInTheHudAndTheSavedSlot()
         {
             Level();
             Do("wait 3.1", "click GUI/Icons Holder/Peach", "drag " + P1Aim + " -20 1 -21.9 -0.9");
@@ -355,7 +355,7 @@ namespace Game.Tests
         // --- 20: camera ---
 
         [Fact]
-        public void Job20_TheCameraFollowsAndZoomsPansInsideTheLayoutWithTheMouseAndComesBackAfterTwoSeconds()
+        public void TheCameraFollowsAndZoomsPansInsideTheLayoutWithTheMouseAndComesBackAfterTwoSeconds()
         {
             Level();
             var cam = Camera.main;
@@ -398,7 +398,7 @@ namespace Game.Tests
         // --- 26: barbed wire ---
 
         [Fact]
-        public void Job26_APeachOverTheWallBreaksTheBarbedWireFor500ThenItDisappears()
+        public void APeachOverTheWallBreaksTheBarbedWireFor500ThenItDisappears()
         {
             Level();
             Do("wait 3.1", "click GUI/Icons Holder/Peach", "drag " + P1Aim + " -20 1 -20.2 -1.6");
@@ -412,7 +412,7 @@ namespace Game.Tests
 
         // Each wire is removed on its own: a second wire broken within the first one's two seconds goes too.
         [Fact]
-        public void Job26_TwoWiresBrokenTogetherBothDisappear()
+        public void TwoWiresBrokenTogetherBothDisappear()
         {
             Level();
             var wires = new[] { Commands.Find("Barbed Wire"), UnityEngine.Object.Instantiate(Commands.Find("Barbed Wire")) };
@@ -427,7 +427,7 @@ namespace Game.Tests
         // --- 27: clouds ---
 
         [Fact]
-        public void Job27_CloudsDriftAgainstTheWindSignAndWrapAroundTheLevelArea()
+        public void CloudsDriftAgainstTheWindSignAndWrapAroundTheLevelArea()
         {
             Level(1);
             Commands.Find("Clouds").GetComponent<Clounds>().Speed = 20;

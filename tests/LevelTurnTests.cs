@@ -11,7 +11,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// A level's round and the human turn (PLAN.md jobs 10, 11, 12, 15, 21, 24) through "Level 1-0" as the player
+    /// A level's round and the human turn through "Level 1-0" as the player
     /// builds it and the player's commands.
     /// </summary>
     public class LevelTurnTests

@@ -9,7 +9,7 @@ using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
-    /// <summary>The main menu's jobs (PLAN.md 1–4, 8, 9) through the "Main Menu" scene and the player's commands.</summary>
+    /// <summary>The main menu's jobs through the "Main Menu" scene and the player's commands.</summary>
     public class MainMenuTests
     {
         static float Mixer(string name)

@@ -12,8 +12,8 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// Online and store jobs in the main menu: login (29), score button and leaderboard panel (5), Facebook
-    /// toggle (6), leaderboard submit and queue (30), coin packs (7).
+    /// Online and store jobs in the main menu: login, score button and leaderboard panel, Facebook
+    /// toggle, leaderboard submit and queue, coin packs.
     /// </summary>
     public class OnlineTests
     {
@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job29_ANewAccountIsNamedNewPlayerBeforeTheLoginCompletes()
+        public void ANewAccountIsNamedNewPlayerBeforeTheLoginCompletes()
         {
             DeviceUnknownToTheServer();
             UserProfile.DisplayName = null;
@@ -66,7 +66,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job5_ScoreButtonIsEnabledOnceLoggedInAndOpensAndClosesTheLeaderboard()
+        public void ScoreButtonIsEnabledOnceLoggedInAndOpensAndClosesTheLeaderboard()
         {
             PlayerRun.Start("Main Menu");
             Assert.Contains("Score Button (disabled)", PlayerRun.Do("tree Canvas/Score Button"));
@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job6_FacebookToggleLinksAndUnlinksAndIsRememberedAcrossRestarts()
+        public void FacebookToggleLinksAndUnlinksAndIsRememberedAcrossRestarts()
         {
             PlayerRun.Start("Main Menu");
             Assert.Contains("[Toggle on]", PlayerRun.Do("wait 0.1", "click Canvas/Settings", "wait 0.1", "click " + FacebookToggle, "wait 0.1", "tree " + FacebookToggle));
@@ -131,7 +131,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job30_AScoreWonBeforeLoginIsKeptAndSentByTheMenusLogin()
+        public void AScoreWonBeforeLoginIsKeptAndSentByTheMenusLogin()
         {
             PlayerRun.Start("Level 6-2");   // not through the menu: no login
             DataSlot.Current().Score = 1400;
@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job7_ACoinPackAnswersUnpaidAndATestsCompletedPurchaseCreditsCoinsAndConfirms()
+        public void ACoinPackAnswersUnpaidAndATestsCompletedPurchaseCreditsCoinsAndConfirms()
         {
             PlayerRun.Start("Main Menu");
             PlayerRun.Do("wait 0.05", "click Canvas/Shop/2000 Coins", "wait 0.05");

@@ -10,7 +10,7 @@ using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
-    /// <summary>The guided tutorial (PLAN.md job 28) through the "Tutorial" scene and the player's commands.</summary>
+    /// <summary>The guided tutorial through the "Tutorial" scene and the player's commands.</summary>
     public class TutorialTests
     {
         const string Says = "Tutorial/Vlad/Talk Balloon/";
