@@ -29,14 +29,14 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
 	//---------------------------------------------------------------------
 	// --------------------------------------------------------------------
     protected GameObject    Target;
-    protected Vector3       StartPositionFlag;
+    protected Vector3       StartPosition;
     protected float         TimeTravelCounter;
     protected bool			ExplodeFlag;
     protected GameObject    Effect;
     protected SpriteRenderer    SpriteRenderer;
     protected bool          WillHit;
 	//---------------------------------------------------------------------
-	// Public
+	// Protected
 	// --------------------------------------------------------------------
 	protected  Vector3     MissOffset    =   Vector3.zero;
 	// --------------------------------------------------------------------
@@ -51,7 +51,7 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
     // --------------------------------------------------------------------
     private void OnEnable()
     {
-        this.StartPositionFlag  =   this.transform.position;
+        this.StartPosition  =   this.transform.position;
         this.MissOffset         =   Vector3.zero;
         this.ExplodeFlag        =   false;
         this.Effect.active      =   false;
@@ -59,8 +59,8 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
         this.TimeTravelCounter  =   0;
         // Random.Range with ints excludes 100, so values run 0 to 99. The < test makes
         // Probability 50 hit 50 times out of 100; 100 always hits and 0 never does.
-        int roma                =   Random.Range(0, 100);
-        if (roma < this.Probability)
+        int roll                =   Random.Range(0, 100);
+        if (roll < this.Probability)
         {
             this.WillHit    =   true;
         }
@@ -100,7 +100,7 @@ public class SpecialWeaponSkipTurn : MonoBehaviour
 		}
 
 
-	     this.transform.position = this.SampleParabola(this.StartPositionFlag, this.Target.transform.position + this.TargetOffset +this.MissOffset, this.Height, this.TimeTravelCounter);
+	     this.transform.position = this.SampleParabola(this.StartPosition, this.Target.transform.position + this.TargetOffset +this.MissOffset, this.Height, this.TimeTravelCounter);
 	     this.transform.Rotate(new Vector3(0, 0, -1) * this.Torque * Time.deltaTime);
     }
 	// --------------------------------------------------------------------

@@ -61,32 +61,32 @@ namespace BeltaFen.App
 
         public static GetIconForMapResult GetIconForMap(int _map, int _index_from_dataslot)
         {
-            var tmp = DB.FindAll(t => (t.Map == _map));
+            var mapLevels = DB.FindAll(t => (t.Map == _map));
             var result = new GetIconForMapResult();
 
             // Picks the icon for the furthest reached level on a map; a full map is shown as
             // complete only once the dataslot index is past the third entry (i == 2).
-            for (int i = 0; i < tmp.Count; i++)
+            for (int i = 0; i < mapLevels.Count; i++)
             {
                 if (i == 0)
                 {
-                    result.Icon = tmp[i].Icon;
+                    result.Icon = mapLevels[i].Icon;
                     result.CompletedMap = false;
                 }
 
-                if (_index_from_dataslot == tmp[i].Index)
+                if (_index_from_dataslot == mapLevels[i].Index)
                 {
-                    result.Icon = tmp[i].Icon;
+                    result.Icon = mapLevels[i].Icon;
                 }
 
-                if (_index_from_dataslot > tmp[i].Index)
+                if (_index_from_dataslot > mapLevels[i].Index)
                 {
-                    result.Icon = tmp[i].Icon;
-                    result.CompletedMap = (i == 2) ? true : false;
+                    result.Icon = mapLevels[i].Icon;
+                    result.CompletedMap = i == 2;
 
                     if (result.CompletedMap)
                     {
-                        result.Icon = tmp[i].ComplatedIcon;
+                        result.Icon = mapLevels[i].ComplatedIcon;
                     }
                 }
             }
@@ -112,9 +112,9 @@ namespace BeltaFen.App
         {
             try
             {
-                var a = (DB.FindLast(t => (t.Map == _map && t.Index == _index))).SceneName;
+                var sceneName = (DB.FindLast(t => (t.Map == _map && t.Index == _index))).SceneName;
 
-                if (a != null)
+                if (sceneName != null)
                 {
                     return (DB.FindLast(t => (t.Map == _map && t.Index == _index)));
                 }

@@ -75,7 +75,7 @@ namespace BeltaFen.App.Game
 
                 // Side is the parent's name, so the block must have a parent. Height -1 is passed
                 // as given.
-                var _block = Wall.Instance.QueueController.Add(new Wall.BlockCounterQueueStruct()
+                var _accepted = Wall.Instance.QueueController.Add(new Wall.BlockCounterQueueStruct()
                 {
                     Block = this,
                     Height = -1,
@@ -84,7 +84,7 @@ namespace BeltaFen.App.Game
 
                 // The layer change, counter and coin roll happen only when the queue accepts the
                 // block.
-                if (_block == true)
+                if (_accepted == true)
                 {
                     this.gameObject.layer = 16;
                     Counter.active = true;

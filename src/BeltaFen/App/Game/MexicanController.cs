@@ -31,8 +31,8 @@ namespace BeltaFen.App.Game
 
         protected GameObject StartPosition;
 
-        protected int NumberInWavesFlag;
-        protected float WavePauseFlag;
+        protected int SpawnedInWave;
+        protected float WavePauseCounter;
 
         public GameObject LastMexican;
 
@@ -51,7 +51,7 @@ namespace BeltaFen.App.Game
 
             StartPosition = gameObject.transform.Find("Start Point").gameObject;
 
-            NumberInWavesFlag = 0;
+            SpawnedInWave = 0;
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace BeltaFen.App.Game
                     return;
                 }
 
-                if (NumberInWavesFlag < GameCircle.Instance.LevelSettings.MexicanInWave)
+                if (SpawnedInWave < GameCircle.Instance.LevelSettings.MexicanInWave)
                 {
                     // NextMexicanTime starts at the level StartDelay, so the first runner appears
                     // after that delay.
@@ -102,20 +102,20 @@ namespace BeltaFen.App.Game
                         TotalCreatedMexicans++;
                         NextMexicanTime = GameCircle.Instance.LevelSettings.PauseBetweenMexicans;
 
-                        NumberInWavesFlag++;
+                        SpawnedInWave++;
 
                         // Reset on every spawn, so the wave pause counts from the last runner of
                         // the wave.
-                        WavePauseFlag = GameCircle.Instance.LevelSettings.WavePause;
+                        WavePauseCounter = GameCircle.Instance.LevelSettings.WavePause;
                     }
 
                     NextMexicanTime -= Time.deltaTime;
                 }
                 else
                 {
-                    WavePauseFlag -= Time.deltaTime;
-                    if (WavePauseFlag < 0)
-                        NumberInWavesFlag = 0;
+                    WavePauseCounter -= Time.deltaTime;
+                    if (WavePauseCounter < 0)
+                        SpawnedInWave = 0;
                 }
             }
             catch (Exception e)

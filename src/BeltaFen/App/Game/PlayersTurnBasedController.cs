@@ -73,27 +73,27 @@ namespace BeltaFen.App.Game
             GameObject[] team1 = GameObject.FindGameObjectsWithTag("Team1")
                 .OrderBy(x => x.transform.GetSiblingIndex())
                 .ToArray();
-            foreach (var _team1 in team1) {
+            foreach (var _player in team1) {
                 components = new PlayerComponents();
-                components.Player = _team1.GetComponent<BeltaFen.App.Players>();
-                components.Human = _team1.GetComponent<Human>();
-                components.Rigidbody2D = _team1.GetComponent<Rigidbody2D>();
-                components.SkeletonAnimation = _team1.GetComponent<Spine.Unity.SkeletonAnimation>();
-                components.Animator = _team1.GetComponent<Animator>();
+                components.Player = _player.GetComponent<BeltaFen.App.Players>();
+                components.Human = _player.GetComponent<Human>();
+                components.Rigidbody2D = _player.GetComponent<Rigidbody2D>();
+                components.SkeletonAnimation = _player.GetComponent<Spine.Unity.SkeletonAnimation>();
+                components.Animator = _player.GetComponent<Animator>();
                 // Requires a child named "ClickableArea" on each Team1 object, otherwise Find
                 // returns null and this line throws.
-                components.Aim = _team1.transform.Find("ClickableArea").GetComponent<BeltaFen.App.Game.Players.Components.Aim>();
-                Team1.Add(new PlayerItemStruct{Player = _team1, Components = components, SkipTurn = 0, TeamName = "Human"});
+                components.Aim = _player.transform.Find("ClickableArea").GetComponent<BeltaFen.App.Game.Players.Components.Aim>();
+                Team1.Add(new PlayerItemStruct{Player = _player, Components = components, SkipTurn = 0, TeamName = "Human"});
             }
 
             
             GameObject[] team2 = GameObject.FindGameObjectsWithTag("Team2");
-            foreach (var _team2 in team2) {
+            foreach (var _player in team2) {
                 components = new PlayerComponents();
-                components.Player = _team2.GetComponent<BeltaFen.App.Players>();
-                components.CPU = _team2.GetComponent<CPU>();
+                components.Player = _player.GetComponent<BeltaFen.App.Players>();
+                components.CPU = _player.GetComponent<CPU>();
                 components.Rigidbody2D = null;
-                Team2.Add(new PlayerItemStruct{Player = _team2, Components = components, SkipTurn = 0, TeamName = "CPU"});
+                Team2.Add(new PlayerItemStruct{Player = _player, Components = components, SkipTurn = 0, TeamName = "CPU"});
             }
 
             // sort it

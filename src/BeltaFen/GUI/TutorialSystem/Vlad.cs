@@ -17,12 +17,13 @@ namespace BeltaFen.GUI.TutorialSystem
 
         static bool VladSaying = false;
         static string SayingText = null;
-        static int SayingProcess = 0;
+        static int SayingIndex = 0;
         /// <summary>
-        /// Delay per typed character, in seconds; at 0.005 a 200-character line takes about 1 s.
+        /// Delay per typed character, in seconds; below fixedDeltaTime one character is typed each
+        /// frame.
         /// </summary>
         static float SayingSpeed = 0.005f;
-        static float SayingTimeFlag = 0;
+        static float SayingTimer = 0;
     
 
         public static void Init()
@@ -63,20 +64,20 @@ namespace BeltaFen.GUI.TutorialSystem
             {
                 // Counts with fixedDeltaTime, which does not depend on timeScale, so typing goes
                 // on while the tutorial has paused the game.
-                SayingTimeFlag -= Time.fixedDeltaTime;
-                if (SayingTimeFlag < 0)
+                SayingTimer -= Time.fixedDeltaTime;
+                if (SayingTimer < 0)
                 {
                     var current = GetCurrentBallon();
                     var user_text = current.TextMeshProUGUI;
 
-                    // At most one character is typed per frame, so at high frame rates the real
-                    // speed is limited by the frame rate, not by SayingSpeed.
-                    user_text.text += SayingText[SayingProcess];
-                    SayingProcess++;
+                    // At most one character is typed per frame, so the real speed is limited by the
+                    // frame rate, not by SayingSpeed.
+                    user_text.text += SayingText[SayingIndex];
+                    SayingIndex++;
 
-                    SayingTimeFlag = SayingSpeed;
+                    SayingTimer = SayingSpeed;
 
-                    if (SayingText.Length <= SayingProcess)
+                    if (SayingText.Length <= SayingIndex)
                     {
                         SayingText = null;
 
@@ -96,7 +97,7 @@ namespace BeltaFen.GUI.TutorialSystem
         public static void Say(string _txt)
         {
             // A new Say restarts from the start of the text and drops any line still being typed.
-            SayingProcess = 0;
+            SayingIndex = 0;
 
             var current = GetCurrentBallon();
             var user_text = current.TextMeshProUGUI;

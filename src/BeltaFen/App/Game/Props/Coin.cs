@@ -16,11 +16,11 @@ namespace BeltaFen.App.Game.Props
         public float LeftDirection = -1f;
         public float RightDirection = 1f;
 
-        private float LifeCounterFlag;
+        private float LifeCounter;
         private SpriteRenderer SpriteRenderer;
         private Rigidbody2D Rigidbody2D;
 
-        private bool Disable;
+        private bool Disabled;
 
 
         private void Awake()
@@ -31,10 +31,9 @@ namespace BeltaFen.App.Game.Props
 
         protected void OnEnable()
         {
-            Disable = false;
+            Disabled = false;
 
-            // Random up direction
-            LifeCounterFlag = Life;
+            LifeCounter = Life;
 
             // The y of 2 always pushes upward; x is random between LeftDirection and
             // RightDirection.
@@ -47,12 +46,12 @@ namespace BeltaFen.App.Game.Props
         {
             // OnDisable is called by hand from Update and again by Unity when the object goes
             // inactive; this flag keeps the reward to one.
-            if(Disable)
+            if(Disabled)
             {
                 return;
             }
 
-            Disable = true;
+            Disabled = true;
             gameObject.active = false;
 
             BeltaFen.GUI.Game.Instance.CoinIncrease();
@@ -63,10 +62,10 @@ namespace BeltaFen.App.Game.Props
         {
             // Alpha runs linearly from 1 down to 0. With Life 0.5 and 0.25 s left it is 0.5. Life
             // must not be 0.
-            SpriteRenderer.color = new Color(1f, 1f, 1f, (1f / Life) * LifeCounterFlag);
+            SpriteRenderer.color = new Color(1f, 1f, 1f, (1f / Life) * LifeCounter);
 
-            LifeCounterFlag -= Time.deltaTime;
-            if (LifeCounterFlag < 0f)
+            LifeCounter -= Time.deltaTime;
+            if (LifeCounter < 0f)
             {
                 OnDisable();
             }

@@ -28,17 +28,17 @@ namespace BeltaFen.App.Game.Props
         protected Vector3					RocketDeactivatePosition	= new Vector3(-0.14f, 1.308f, 0f);
         protected Vector3					RocketActivatePosition		= new Vector3(-0.14f, 5f, 0f);
         protected int 						UsedCounter;
-        protected AudioSource				RadarOn;
+        protected AudioSource				RadarSound;
         protected GameObject				S400_Part1;
         protected GameObject				S400_Part2;
 		//---------------------------------------------------------------------
-		// Public
+		// Methods
 		//---------------------------------------------------------------------
 		// --------------------------------------------------------------------
 		private void Awake() 
 		{
             this.Animator       =   this.GetComponent<Animator>();
-            this.RadarOn        =   this.GetComponent<AudioSource>();
+            this.RadarSound        =   this.GetComponent<AudioSource>();
             this.Rocket         =   this.transform.Find("Rocket").gameObject;
             this.UpdateRadarField();
             S400_Part1          =   this.gameObject.transform.Find("0").gameObject;
@@ -166,7 +166,7 @@ namespace BeltaFen.App.Game.Props
             if (PlayersTurnBasedController.CurrentPlayer.TeamName == "CPU")
             {
                 this.RadarIsOn  =   true;
-                this.RadarOn.Play();
+                this.RadarSound.Play();
                 this.Animator.SetBool("Radar Active", this.RadarIsOn);
             }
         }
@@ -181,7 +181,7 @@ namespace BeltaFen.App.Game.Props
                 // active. Update then takes the branch where Follow is null and the rocket is
                 // active.
                 this.Follow     =   null;
-                this.RadarOn.Stop();
+                this.RadarSound.Stop();
                 this.Animator.SetBool("Radar Active", this.RadarIsOn);
             }
         }
