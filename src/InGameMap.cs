@@ -79,12 +79,12 @@ public class InGameMap : MonoBehaviour
 
                 if (LevelDB.GetIconForMap(_map, CurrentLevel).CompletedMap)
                 {
-                    for (int x = 0; x < MapElements.transform.GetChild(i).transform.childCount; x++)
+                    for (int x = 0; x < MapElements.transform.GetChild(i).childCount; x++)
                     {
-                        if (MapElements.transform.GetChild(i).transform.GetChild(x).name.Contains("Image"))
+                        if (MapElements.transform.GetChild(i).GetChild(x).name.Contains("Image"))
                         {
 
-                            MapElements.transform.GetChild(i).transform.GetChild(x).GetComponent<Image>().color = new Color(1, 1, 0.4f, 1);
+                            MapElements.transform.GetChild(i).GetChild(x).GetComponent<Image>().color = new Color(1, 1, 0.4f, 1);
                         }
                     }
                 }
@@ -118,22 +118,22 @@ public class InGameMap : MonoBehaviour
 
     private void ShowNextLevel()
     {
-        LevelDBStruct _currentTmp = BeltaFen.App.LevelDB.GetLevel(CurrentLevel);
-        LevelDBStruct _nextTmp = BeltaFen.App.LevelDB.GetLevel(CurrentLevel + 1);
+        LevelDBStruct _currentLevelData = LevelDB.GetLevel(CurrentLevel);
+        LevelDBStruct _nextLevelData = LevelDB.GetLevel(CurrentLevel + 1);
 
         // On the last level there is nothing to animate or load, so the map stays as it is.
-        if (_nextTmp == null)
+        if (_nextLevelData == null)
         {
             return;
         }
 
         // Same map: only the icon and pointer number change. Different map: the path to the next
         // map is lit first.
-        if (_currentTmp.Map == _nextTmp.Map)
+        if (_currentLevelData.Map == _nextLevelData.Map)
         {
-            ActiveMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(t => t.name == _nextTmp.Icon).First();
-            ActiveMapCurrentPointerText.text = _nextTmp.Index.ToString();
-            WaitAndLoad(_nextTmp.SceneName);
+            ActiveMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(t => t.name == _nextLevelData.Icon).First();
+            ActiveMapCurrentPointerText.text = _nextLevelData.Index.ToString();
+            WaitAndLoad(_nextLevelData.SceneName);
         }
         else
         {
@@ -149,19 +149,19 @@ public class InGameMap : MonoBehaviour
                     _childs[i] = ActiveMap.transform.GetChild(i).GetComponent<Image>();
 
 
-            ActiveMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(t => t.name == _currentTmp.ComplatedIcon).First();
+            ActiveMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(t => t.name == _currentLevelData.ComplatedIcon).First();
             ActiveMapCurrentPointer.active = false;
             // Tweens from 0 to count - 1 at 0.3 seconds per image; with 4 images it runs 0 to 3
             // over 1.2 seconds, and each step casts down to light the image at that index.
-            TweenFactory.Tween("Map Path", 0, (float)_childCount - 1, _childCount * 0.3f, TweenScaleFunctions.UnscaleTime, t =>
+            TweenFactory.Tween("Map Path", 0, _childCount - 1, _childCount * 0.3f, TweenScaleFunctions.UnscaleTime, t =>
             {
                 _childs[(int)t.CurrentValue].color = new Color(1, 1, 0.4f, 1);
             }, t2 =>
             {
-                NextMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(x => x.name == _nextTmp.Icon).First();
-                NextMapCurrentPointerText.text = _nextTmp.Index.ToString();
+                NextMap.GetComponent<Image>().overrideSprite = LevelIcons.Where(x => x.name == _nextLevelData.Icon).First();
+                NextMapCurrentPointerText.text = _nextLevelData.Index.ToString();
                 NextMapCurrentPointer.active = true;
-                WaitAndLoad(_nextTmp.SceneName);
+                WaitAndLoad(_nextLevelData.SceneName);
             });
 
         }

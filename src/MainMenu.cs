@@ -237,7 +237,7 @@ public class MainMenu : MonoBehaviour
     {
         // LevelDB decides the scene from the map number and the next level after the highest
         // unlocked one.
-        String _level = BeltaFen.App.LevelDB.GetSceneNameByMap(map, DataSlot.Current().UnlockLevel + 1);
+        String _level = LevelDB.GetSceneNameByMap(map, DataSlot.Current().UnlockLevel + 1);
 
         // Until the "Tutorial" key exists the tutorial always loads, even when no scene was found
         // for the map.

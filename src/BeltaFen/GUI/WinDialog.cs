@@ -35,21 +35,21 @@ namespace BeltaFen.GUI
         {
             WinGameObject = _obj;
             Counting = WinGameObject.transform.parent.Find("Counting").GetComponent<AudioSource>();
-            TotalSaved = WinGameObject.gameObject.transform.Find("Saved").Find("Total Saved").GetComponent<TMPro.TextMeshProUGUI>();
-            ExtraBonus = WinGameObject.gameObject.transform.Find("Extra Bonus").Find("Score").Find("ExtraBonusTxt").GetComponent<TMPro.TextMeshProUGUI>();
-            ExtraBonusTotal = WinGameObject.gameObject.transform.Find("Extra Bonus").Find("Score").Find("ExtraBonusTotalTxt").GetComponent<TMPro.TextMeshProUGUI>();
-            GreenCard = WinGameObject.gameObject.transform.Find("Used Greencard").Find("GreencardNo").GetComponent<TMPro.TextMeshProUGUI>();
-            TotalScore = WinGameObject.gameObject.transform.Find("Total Score").Find("Score").GetComponent<TMPro.TextMeshProUGUI>();
-            EarnGreenCardObject = WinGameObject.gameObject.transform.Find("EarnGreenCard").gameObject;
-            NextButton = WinGameObject.gameObject.transform.Find("Button").GetComponent<UnityEngine.UI.Button>();
+            TotalSaved = WinGameObject.transform.Find("Saved").Find("Total Saved").GetComponent<TMPro.TextMeshProUGUI>();
+            ExtraBonus = WinGameObject.transform.Find("Extra Bonus").Find("Score").Find("ExtraBonusTxt").GetComponent<TMPro.TextMeshProUGUI>();
+            ExtraBonusTotal = WinGameObject.transform.Find("Extra Bonus").Find("Score").Find("ExtraBonusTotalTxt").GetComponent<TMPro.TextMeshProUGUI>();
+            GreenCard = WinGameObject.transform.Find("Used Greencard").Find("GreencardNo").GetComponent<TMPro.TextMeshProUGUI>();
+            TotalScore = WinGameObject.transform.Find("Total Score").Find("Score").GetComponent<TMPro.TextMeshProUGUI>();
+            EarnGreenCardObject = WinGameObject.transform.Find("EarnGreenCard").gameObject;
+            NextButton = WinGameObject.transform.Find("Button").GetComponent<Button>();
 
             // With no level after this one, the button reads Exit and goes back to Main Menu.
             if (LevelDB.GetNextLevelByIndex(GameCircle.Instance.LevelSettings.ID) == null)
             {
-                WinGameObject.gameObject.transform.Find("Button").Find("Text").GetComponent<UnityEngine.UI.Text>().text = "Exit";
+                WinGameObject.transform.Find("Button").Find("Text").GetComponent<Text>().text = "Exit";
             }
 
-            WinGameObject.gameObject.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(() => {
+            WinGameObject.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() => {
 
                 var next_level = LevelDB.GetNextLevelByIndex(GameCircle.Instance.LevelSettings.ID);
 
@@ -62,7 +62,7 @@ namespace BeltaFen.GUI
                 {
                     Game.Instance.MapDialog.active = true;
                 }
-            }));
+            });
 
             // Stays disabled until the score submit returns, fails or throws.
             NextButton.interactable = false;
@@ -148,13 +148,13 @@ namespace BeltaFen.GUI
         {
             // Cards used cover the gap up to the quota: a quota of 5 with 3 saved uses 2 cards;
             // this is 0 once the quota is met.
-            var tmp = GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder - MexicanController.Instance.TotalMexicansPassBorder;
-            if(tmp < 0)
+            var used_cards = GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder - MexicanController.Instance.TotalMexicansPassBorder;
+            if(used_cards < 0)
             {
-                tmp = 0;
+                used_cards = 0;
             }
 
-            UsedCard = tmp;
+            UsedCard = used_cards;
 
             if (UsedCard > 0)
             {
@@ -164,15 +164,15 @@ namespace BeltaFen.GUI
             TweenFactory.Tween(
                 "CountGreenCard",
                 0f,
-                tmp,
+                used_cards,
                 0.5f,
                 TweenScaleFunctions.UnscaleTime,
                 (t) => {
 
-                    GreenCard.text = tmp.ToString();
+                    GreenCard.text = used_cards.ToString();
 
                     // The saved count is shown as saved plus cards used, so it reaches the quota.
-                    TotalSaved.text = Mathf.Ceil(MexicanController.Instance.TotalMexicansPassBorder + tmp).ToString();
+                    TotalSaved.text = Mathf.Ceil(MexicanController.Instance.TotalMexicansPassBorder + used_cards).ToString();
 
                 },
                 (t) => {
@@ -187,7 +187,7 @@ namespace BeltaFen.GUI
 
         private void CountTotalScore()
         {
-            var score_after_spent = Game.Instance.LevelScore;
+            var total_score = Game.Instance.LevelScore;
 
             var mexican_extra = MexicanController.Instance.TotalMexicansPassBorder - GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder;
             if (mexican_extra < 0)
@@ -201,12 +201,12 @@ namespace BeltaFen.GUI
                 bonus = 0;
             }
 
-            score_after_spent += bonus;
+            total_score += bonus;
 
-            Score = score_after_spent;
+            Score = total_score;
 
             // Total = level score plus the extra bonus; cards used are not taken off here.
-            if (score_after_spent > 0)
+            if (total_score > 0)
             {
                 Counting.Play();
             }
@@ -214,7 +214,7 @@ namespace BeltaFen.GUI
             TweenFactory.Tween(
                 "CountTotalBonus", 
                 0f,
-                score_after_spent, 
+                total_score, 
                 1f,
                 TweenScaleFunctions.UnscaleTime,
                 (t) => TotalScore.text = Mathf.Ceil(t.CurrentValue).ToString(),

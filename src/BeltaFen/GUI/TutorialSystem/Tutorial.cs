@@ -52,8 +52,8 @@ namespace BeltaFen.GUI.TutorialSystem
 
             var GestureRect = GesturesAnimator.gameObject.transform.parent.GetComponent<RectTransform>();
 
-            // The flow is queued before the callbacks are attached, so the callbacks are in place
-            // only once they are assigned below.
+            // Add only queues the flow; OnBegin first runs from TaskManager.Update, after the
+            // callbacks below are set.
             TaskManager.Add(Flow);
             TaskManager.OnBegin = () =>
             {
@@ -226,7 +226,7 @@ namespace BeltaFen.GUI.TutorialSystem
         /// </summary>
         public Vector3 worldToUISpace(Canvas parentCanvas, Vector3 worldPos)
         {
-            Vector3 screenPos = UnityEngine.Camera.main.WorldToScreenPoint(worldPos);
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(worldPos);
             Vector2 movePos;
 
             RectTransformUtility.ScreenPointToLocalPointInRectangle(

@@ -61,8 +61,8 @@ namespace BeltaFen.App.Game.Props
         }
 
         /// <summary>
-        /// Same flow as Bullet's trigger, but it clears the counter rather than ExplodeAfterSec, so
-        /// the change is undone by the next OnEnable.
+        /// Same flow as Bullet's trigger, but the fuse check reads the counter: layer 25 sets it to 0
+        /// so the bomb explodes at once, and the next OnEnable arms it again.
         /// </summary>
         new private void OnTriggerEnter2D(Collider2D collision)
         {

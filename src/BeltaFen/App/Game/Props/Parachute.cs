@@ -137,7 +137,7 @@ namespace BeltaFen.App.Game.Props
             int random = UnityEngine.Random.Range(1, total + 1);
 
             int amount = 0;
-            if (random > 0f && random <= ChanceToGetBazooka)
+            if (random > 0 && random <= ChanceToGetBazooka)
             {
                 ItemBazooka.active = true;
 

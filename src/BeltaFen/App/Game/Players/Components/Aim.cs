@@ -147,16 +147,16 @@ namespace BeltaFen.App.Game.Players.Components
         private Vector2 CalculatePosition(float elapsedTime)
         {
             Vector2     origin = Origin.transform.position;
-            Vector2     dir;
+            Vector2     velocity;
 
             // Joystick magnitude in 0..1 scales MaxPower. For example, 0.5 * 30 gives 15.
             Power = VirtualAimController.Instance.GetMagnitude() * MaxPower;
 
-            dir = (AimPosition - origin).normalized * Power;
+            velocity = (AimPosition - origin).normalized * Power;
 
             // Projectile position relative to Origin: v·t + ½·g·t², with g taken from the 2D
             // physics settings.
-            return Physics2D.gravity * elapsedTime * elapsedTime * 0.5f + dir * elapsedTime + Vector2.zero;
+            return Physics2D.gravity * elapsedTime * elapsedTime * 0.5f + velocity * elapsedTime;
         }
 
         private void ShowHideAim(bool _show)
@@ -169,7 +169,7 @@ namespace BeltaFen.App.Game.Players.Components
 
         private void FlipPlayer()
         {
-            // An aim point exactly level with Origin counts as left and sets ScaleX to -1.
+            // An aim point straight above or below Origin counts as left and sets ScaleX to -1.
             if (AimPosition.x > Origin.transform.position.x)
             {
                 PlayersTurnBasedController.CurrentPlayer.Components.SkeletonAnimation.skeleton.ScaleX = 1;

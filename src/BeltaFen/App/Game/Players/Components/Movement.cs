@@ -101,7 +101,7 @@ namespace BeltaFen.App.Game.Players.Components
             // Round turns the axis into -1, 0 or 1 alike on both sides: a tilt past half way moves
             // at full speed.
             Move = Mathf.Round(Input.GetAxisRaw("Horizontal"));
-            Jump = Input.GetAxisRaw("Vertical") == 1 ? true : false;
+            Jump = Input.GetAxisRaw("Vertical") == 1;
 
             if (OverrideMove != 0.0f)
                 Move = OverrideMove;
