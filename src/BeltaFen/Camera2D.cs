@@ -49,7 +49,7 @@ namespace BeltaFen
 
         private static float ShakeDuration;
         private static bool ManualMovingFlag;
-        private static float ZoomTime;
+        private static float ZoomSpeed;
 
         private Vector3 _target = Vector3.zero;
         private Vector3 _last_target_position = Vector3.zero;
@@ -73,12 +73,12 @@ namespace BeltaFen
         void Awake()
         {
             // The statics survive a scene reload, so they are reset here.
-            ZoomTime = 0; FollowObj = null; ShakeDuration = 0; ManualMovingFlag = false; ZoomCMD = ZOOM_CMD.NONE;
+            ZoomSpeed = 0; FollowObj = null; ShakeDuration = 0; ManualMovingFlag = false; ZoomCMD = ZOOM_CMD.NONE;
             Cam = Camera.main;
             PanObject = new GameObject("PanObject");
 
             // Layout grown by 5 units on each side and shifted by half its size, which treats
-            // Layout.x and Layout.y as a corner. Example: width 20 gives x-15 with width 30.
+            // Layout.x and Layout.y as its centre. Example: width 20 gives x-15 with width 30.
             ScreenOverlayWithOffset = new Rect(Instance.Layout.x - (Instance.Layout.width / 2) - 5, Instance.Layout.y - (Instance.Layout.height / 2)-5, Instance.Layout.width + 10, Instance.Layout.height + 10);
 
             if (FollowObj == null)
@@ -126,7 +126,7 @@ namespace BeltaFen
                     // ZOOM_OUT lerps toward MinZoom (the wider view) and ZOOM_IN toward MaxZoom.
                     // The command clears on an exact match with that limit; until then it holds
                     // the view there, and the next command replaces it.
-                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MinZoom, ZoomTime * Time.deltaTime);
+                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MinZoom, ZoomSpeed * Time.deltaTime);
 
                     if (Cam.orthographicSize == MinZoom)
                     {
@@ -135,7 +135,7 @@ namespace BeltaFen
                 }
                 else
                 {
-                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MaxZoom, ZoomTime * Time.deltaTime);
+                    Cam.orthographicSize = Mathf.Lerp(Cam.orthographicSize, MaxZoom, ZoomSpeed * Time.deltaTime);
 
                     if (Cam.orthographicSize == MaxZoom)
                     {
@@ -194,8 +194,8 @@ namespace BeltaFen
 
             if (Input.GetMouseButton(0) && ManualMovingFlag)
             {
-                Vector3 pos = Camera.main.ScreenToViewportPoint(Input.mousePosition) - panOrigin;
-                PanObject.transform.position = oldPosOrigin + (-pos * PanSpeed);
+                Vector3 dragDelta = Camera.main.ScreenToViewportPoint(Input.mousePosition) - panOrigin;
+                PanObject.transform.position = oldPosOrigin + (-dragDelta * PanSpeed);
             }
 
             if (Input.GetMouseButtonUp(0) && ManualMovingFlag)
@@ -238,16 +238,16 @@ namespace BeltaFen
             Gizmos.DrawWireCube(layout_pos, new Vector3(Layout.width, Layout.height, 0.1f));
         }
 
-        public static void ZoomIn(float _time)
+        public static void ZoomIn(float _speed)
         {
             ZoomCMD = ZOOM_CMD.ZOOM_IN;
-            ZoomTime = _time;
+            ZoomSpeed = _speed;
         }
 
-        public static void ZoomOut(float _time)
+        public static void ZoomOut(float _speed)
         {
             ZoomCMD = ZOOM_CMD.ZOOM_OUT;
-            ZoomTime = _time;
+            ZoomSpeed = _speed;
         }
 
         public static void Shake(float _duration, float _amount)

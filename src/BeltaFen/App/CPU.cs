@@ -55,7 +55,7 @@ namespace BeltaFen.App
 
             // Stores the original parent. The WC sequence re-parents this object to the WC point
             // and later restores this parent.
-            ParentGameObject = this.gameObject.transform.parent.transform.gameObject;
+            ParentGameObject = this.transform.parent.gameObject;
             // This is the home position. The pepper sequence starts its walk from here, and the WC
             // exit walks back to it.
             OriginPosition = this.transform.position;
@@ -236,10 +236,10 @@ namespace BeltaFen.App
 
             float X = UnityEngine.Random.Range(MinAimX, MaxAimX);
             float Y = UnityEngine.Random.Range(MinAimY, MaxAimY);
-            // Velocity is (X, Y) scaled by p. Example: (-20, 6) * 2 gives (-40, 12).
-            float p = UnityEngine.Random.Range(MinAimPower, MaxAimPower);
+            // Velocity is (X, Y) scaled by power. Example: (-20, 6) * 2 gives (-40, 12).
+            float power = UnityEngine.Random.Range(MinAimPower, MaxAimPower);
 
-            bullet.transform.Find("Engine").GetComponent<Game.Props.Bullet>().Fire(new Vector2(X, Y) * p);
+            bullet.transform.Find("Engine").GetComponent<Game.Props.Bullet>().Fire(new Vector2(X, Y) * power);
             Camera2D.Follow(bullet);
             this.Animator.SetBool("Idle", true);
         }
@@ -311,8 +311,8 @@ namespace BeltaFen.App
             Animator.SetTrigger("Angry");
             Say("Scream");
             // One in three hits drops a coin.
-            int Hap = UnityEngine.Random.Range(0, 3);
-            if (Hap == 0)
+            int coin_roll = UnityEngine.Random.Range(0, 3);
+            if (coin_roll == 0)
             {
                 GameObject SpawnedItem = ObjectPoolManager.Instance.Acquire("Coin", this.gameObject.transform.position, Quaternion.identity);
                 SpawnedItem.active = true;
@@ -328,7 +328,7 @@ namespace BeltaFen.App
             /// Each weapon receives the half-open range [from, from + Chance), starting where the
             /// previous weapons' ranges end. Weapons must be added in order.
             /// </summary>
-            public void Add(CPU.CPUWeapon weapon)
+            public void Add(CPUWeapon weapon)
             {
                 int from = 0;
                 for (int i = 0; i < Weapon.Count; ++i)
@@ -348,7 +348,7 @@ namespace BeltaFen.App
                 for (int i = 0; i < Weapon.Count; ++i)
                 {
                     if (Weapon[i].ChanceFrom <= slot && slot < Weapon[i].ChanceTo)
-                        return Weapon[i].WeaponDefine.ToString();
+                        return Weapon[i].WeaponDefine;
                 }
 
                 // Returned only if no range contains the slot. With Add as shown, the ranges cover

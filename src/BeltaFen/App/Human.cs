@@ -52,10 +52,10 @@ namespace BeltaFen.App
         private void Awake()
         {
             base.Awake();
-            NameHolder = this.gameObject.transform.Find("GUI").Find("Name").transform.gameObject;
-            ActiveIndicator = this.gameObject.transform.Find("GUI").Find("Active Player").transform.gameObject;
+            NameHolder = this.gameObject.transform.Find("GUI").Find("Name").gameObject;
+            ActiveIndicator = this.gameObject.transform.Find("GUI").Find("Active Player").gameObject;
             ActiveIndicatorAnimator = ActiveIndicator.transform.Find("Indicator").GetComponent<Animator>();
-            ClickIndicator = this.gameObject.transform.Find("GUI").Find("Player_Press").transform.gameObject;
+            ClickIndicator = this.gameObject.transform.Find("GUI").Find("Player_Press").gameObject;
             NameHolder.GetComponent<TMPro.TextMeshPro>().text = Name;
             Shadow = gameObject.transform.Find("Shadow").GetComponent<SpriteRenderer>();
             AimObject = this.gameObject.transform.Find("Aim").gameObject;
@@ -121,7 +121,7 @@ namespace BeltaFen.App
                         case WeaponDefine.MADDONKEY:
                             GUI.Game.MainMenu.DeselectAll();
                             GUI.Game.MainMenu.DisableAllExcept(string.Empty);
-                            GUI.Game.Instance.Animator.SetInteger("Icons", 3);
+                            GUI.Game.Instance.Animator.SetInteger("Icons", (int)GUI.MainMenu.IconsType.UNSELECT);
                             Camera2D.EnableManualDrag = false;
                             Game.MexicanController.Instance.ReleaseTheDonkey();
                             Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.MADDONKEY, true);
@@ -130,7 +130,7 @@ namespace BeltaFen.App
                         case WeaponDefine.CATAPULT:
                             GUI.Game.MainMenu.DeselectAll();
                             GUI.Game.MainMenu.DisableAllExcept(string.Empty);
-                            GUI.Game.Instance.Animator.SetInteger("Icons", 3);
+                            GUI.Game.Instance.Animator.SetInteger("Icons", (int)GUI.MainMenu.IconsType.UNSELECT);
                             Camera2D.EnableManualDrag = false;
                             Game.GameCircle.Instance.AddCatapult();
                             Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.CATAPULT, true);
@@ -139,7 +139,7 @@ namespace BeltaFen.App
                         case WeaponDefine.S400:
                             GUI.Game.MainMenu.DeselectAll();
                             GUI.Game.MainMenu.DisableAllExcept(string.Empty);
-                            GUI.Game.Instance.Animator.SetInteger("Icons", 3);
+                            GUI.Game.Instance.Animator.SetInteger("Icons", (int)GUI.MainMenu.IconsType.UNSELECT);
                             Camera2D.EnableManualDrag = false;
                             Game.GameCircle.Instance.AddS400();
                             Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.S400, true);
@@ -148,14 +148,14 @@ namespace BeltaFen.App
                         case WeaponDefine.HOTPEPPER:
                             GUI.Game.MainMenu.DeselectAll();
                             GUI.Game.MainMenu.DisableAllExcept(string.Empty);
-                            GUI.Game.Instance.Animator.SetInteger("Icons", 3);
-                            GameObject Taco2 = ObjectPoolManager.Instance.Acquire("Bullet HotPepper", Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
+                            GUI.Game.Instance.Animator.SetInteger("Icons", (int)GUI.MainMenu.IconsType.UNSELECT);
+                            GameObject HotPepper = ObjectPoolManager.Instance.Acquire("Bullet HotPepper", Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
                             // The object is switched off and then on again, so its enable logic
                             // runs again even if the pooled object was already active.
-                            Taco2.active = false;
-                            Taco2.active = true;
+                            HotPepper.active = false;
+                            HotPepper.active = true;
                             Camera2D.EnableManualDrag = false;
-                            Camera2D.Follow(Taco2);
+                            Camera2D.Follow(HotPepper);
                             Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.HOTPEPPER, true);
                             Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.SetActive(false);
                             Say("Chili");
@@ -163,12 +163,12 @@ namespace BeltaFen.App
                         case WeaponDefine.TORTILLA:
                             GUI.Game.MainMenu.DeselectAll();
                             GUI.Game.MainMenu.DisableAllExcept(string.Empty);
-                            GUI.Game.Instance.Animator.SetInteger("Icons", 3);
-                            GameObject Taco = ObjectPoolManager.Instance.Acquire("Bullet Tortila", Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
-                            Taco.active = false;
-                            Taco.active = true;
+                            GUI.Game.Instance.Animator.SetInteger("Icons", (int)GUI.MainMenu.IconsType.UNSELECT);
+                            GameObject Tortilla = ObjectPoolManager.Instance.Acquire("Bullet Tortila", Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
+                            Tortilla.active = false;
+                            Tortilla.active = true;
                             Camera2D.EnableManualDrag = false;
-                            Camera2D.Follow(Taco);
+                            Camera2D.Follow(Tortilla);
                             Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.TORTILLA, true);
                             Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.SetActive(false);
                             Say("Taco");
@@ -246,8 +246,8 @@ namespace BeltaFen.App
             // The pause is set before Kill, so the engine waits 0.5 s when the turn ends. The
             // object is deactivated after 1 s.
             Game.GameCircle.Instance.TurnBasedEngine.SetPauseBeforeTurnEnd(.5f);
-            PlayersTurnBasedControllerInstance.Components.Animator.SetBool("Die", true);
-            Game.PlayersTurnBasedController.Kill(PlayersTurnBasedControllerInstance);
+            PlayerItem.Components.Animator.SetBool("Die", true);
+            Game.PlayersTurnBasedController.Kill(PlayerItem);
             TweenFactory.Tween("Die_wait", 0, 1, 1, TweenScaleFunctions.Linear, null,
                 (t) => {
                     gameObject.active = false;
@@ -256,22 +256,22 @@ namespace BeltaFen.App
 
         public void Shoot(Vector2 _velocity)
         {
-            string BulletGameObject = string.Empty;
+            string BulletPoolName = string.Empty;
             bool IsSpecial = false;
 
-            // PEACH never decreases stock. For the other weapons, the second Decrease argument is
-            // true while the stored amount is at least the amount currently left.
+            // PEACH never decreases stock and PINGPONG always passes false. For the others, the
+            // second Decrease argument is true while the stored amount is at least the amount left.
             switch (SelectedWeapon.ToString())
             {
                 case "PEACH":
-                    BulletGameObject = "Bullet Peach";
+                    BulletPoolName = "Bullet Peach";
                     break;
                 case "PINGPONG":
-                    BulletGameObject = "Bullet PingPong";
+                    BulletPoolName = "Bullet PingPong";
                     Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.PINGPONG, false);
                     break;
                 case "BAZOOKA":
-                    BulletGameObject = "Bullet Bazooka";
+                    BulletPoolName = "Bullet Bazooka";
                     
                     if (DataSlot.Current().WeaponArsenal.Find(t => t.Name == WeaponDefine.BAZOOKA).Amount >= Game.PlayersTurnBasedController.Team1Equipment.Get(WeaponDefine.BAZOOKA).Amount)
                     {
@@ -284,7 +284,7 @@ namespace BeltaFen.App
                     Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.BAZOOKA, IsSpecial);
                     break;
                 case "BOMB":
-                    BulletGameObject = "Bullet Bomb";
+                    BulletPoolName = "Bullet Bomb";
                     if (DataSlot.Current().WeaponArsenal.Find(t => t.Name == WeaponDefine.BOMB).Amount >= Game.PlayersTurnBasedController.Team1Equipment.Get(WeaponDefine.BOMB).Amount)
                     {
                         IsSpecial = true;
@@ -296,7 +296,7 @@ namespace BeltaFen.App
                     Game.PlayersTurnBasedController.Team1Equipment.Decrease(WeaponDefine.BOMB, IsSpecial);
                     break;
                 case "CLUSTERBOMB":
-                    BulletGameObject = "Cluster Bomb";
+                    BulletPoolName = "Cluster Bomb";
                     if (DataSlot.Current().WeaponArsenal.Find(t => t.Name == WeaponDefine.CLUSTERBOMB).Amount >= Game.PlayersTurnBasedController.Team1Equipment.Get(WeaponDefine.CLUSTERBOMB).Amount)
                     {
                         IsSpecial = true;
@@ -310,8 +310,8 @@ namespace BeltaFen.App
             }
 
 
-            // A weapon name not handled in the switch leaves BulletGameObject empty.
-            GameObject bulletGameObject = ObjectPoolManager.Instance.Acquire(BulletGameObject, Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
+            // A weapon name not handled in the switch leaves BulletPoolName empty.
+            GameObject bulletGameObject = ObjectPoolManager.Instance.Acquire(BulletPoolName, Game.PlayersTurnBasedController.CurrentPlayer.Components.Aim.Origin.transform.position, Quaternion.identity);
             bulletGameObject.transform.Find("Engine").GetComponent<Game.Props.Bullet>().Fire(_velocity);
             Camera2D.Follow(bulletGameObject);
         }

@@ -27,7 +27,7 @@ namespace BeltaFen.App
         private AudioSource AudioSourceTalk;
         private SpriteRenderer EnergySpriteRenderer;
         protected float EnergySpriteRendererHealthSize;
-        protected Game.PlayerItemStruct PlayersTurnBasedControllerInstance;
+        protected Game.PlayerItemStruct PlayerItem;
         /// <summary>
         /// The turn lasts 40 s. The timer is checked only while this object is the current player.
         /// </summary>
@@ -50,7 +50,7 @@ namespace BeltaFen.App
 
         protected void Start()
         {
-            this.PlayersTurnBasedControllerInstance = Game.PlayersTurnBasedController.Find(gameObject);
+            this.PlayerItem = Game.PlayersTurnBasedController.Find(gameObject);
         }
 
         protected void Update()
@@ -59,13 +59,13 @@ namespace BeltaFen.App
 
             if (Game.PlayersTurnBasedController.CurrentPlayer.Player.Equals(this.gameObject))
             {
-                TurnTimeCounter -= Time.deltaTime*1f;
+                TurnTimeCounter -= Time.deltaTime;
 
                 // The turn ends on timeout only when the virtual aim is not active. In tutorial
                 // mode the counter is not reset, so the check repeats every frame.
                 if (TurnTimeCounter < 0f && !Game.Players.Components.VirtualAimController.Instance.IsActive)
                 {
-                    if (BeltaFen.App.Game.GameCircle.Instance.Tutorial) return;
+                    if (Game.GameCircle.Instance.Tutorial) return;
                     TurnTimeCounter = TurnTime;
                     Camera2D.EnableManualDrag = false;
                     Game.GameCircle.Instance.TurnBasedEngine.TurnEnd();
@@ -103,13 +103,13 @@ namespace BeltaFen.App
             if (Health == 0)
             {
                 // Reaching 0 always calls Human.Die through the controller entry.
-                PlayersTurnBasedControllerInstance.Components.Human.Die();
+                PlayerItem.Components.Human.Die();
             }
         }
 
-        public void DecreaseHealth(float _h)
+        public void DecreaseHealth(float _amount)
         {
-            SetHealth(this.GetHealth() - _h);
+            SetHealth(this.GetHealth() - _amount);
         }
 
         /// <summary>
@@ -117,11 +117,11 @@ namespace BeltaFen.App
         /// 
         /// call gameObject.Say("Welcome");
         /// </summary>
-        /// <param name="_cmd"></param>
-        public void Say(string _cmd)
+        /// <param name="_name"></param>
+        public void Say(string _name)
         {
             // When several clips share a name, the last one in the list is used.
-            var Talk = (CharacterTalk)this.CharacterTalk.FindLast(t => t.Name == _cmd);
+            var Talk = this.CharacterTalk.FindLast(t => t.Name == _name);
             if (Talk != null)
             {
                 AudioSourceTalk.clip = Talk.AudioClip;
@@ -134,11 +134,11 @@ namespace BeltaFen.App
         /// 
         /// call gameObject.Say("Welcome", 1f);
         /// </summary>
-        /// <param name="_cmd"></param>
+        /// <param name="_name"></param>
         /// <param name="_delay"></param>
-        public void Say(string _cmd, float _delay)
+        public void Say(string _name, float _delay)
         {
-            var Talk = (CharacterTalk)this.CharacterTalk.FindLast(t => t.Name == _cmd);
+            var Talk = this.CharacterTalk.FindLast(t => t.Name == _name);
             if (Talk != null)
             {
                 AudioSourceTalk.clip = Talk.AudioClip;

@@ -96,7 +96,7 @@ namespace BeltaFen.GUI
                                              .Find("Progress").GetComponent<Image>();
 
             MovingCounter = this.gameObject.transform.Find("Moving Counter").Find("Holder").Find("Image").GetComponent<Image>();
-            WindDirection = this.gameObject.transform.Find("Game Info").Find("Col 3").Find("Skazaljka").transform.gameObject;
+            WindDirection = this.gameObject.transform.Find("Game Info").Find("Col 3").Find("Skazaljka").gameObject;
             Score = this.gameObject.transform.Find("Game Info").Find("Col 2").Find("Score").GetComponent<TextMeshProUGUI>();
 
             PauseDialog = this.gameObject.transform.Find("Pause").gameObject;
@@ -253,8 +253,8 @@ namespace BeltaFen.GUI
         /// </summary>
         void Start()
         {
-            Coin.text = BeltaFen.App.DataSlot.Current().Coins.ToString();
-            GreenCardNo.text = BeltaFen.App.DataSlot.Current().GreenCard.ToString();
+            Coin.text = DataSlot.Current().Coins.ToString();
+            GreenCardNo.text = DataSlot.Current().GreenCard.ToString();
 
             this.Animator = gameObject.GetComponent<Animator>();
 
@@ -273,8 +273,8 @@ namespace BeltaFen.GUI
                 {
                     MainMenu.DeselectAll();
 
-                    if (Animator.GetInteger("Icons") != 3)
-                        Animator.SetInteger("Icons", 3);
+                    if (Animator.GetInteger("Icons") != (int)MainMenu.IconsType.UNSELECT)
+                        Animator.SetInteger("Icons", (int)MainMenu.IconsType.UNSELECT);
                 }
                 else
                 {
@@ -309,7 +309,7 @@ namespace BeltaFen.GUI
         /// </summary>
         void OnEnable()
         {
-            Coin.text = BeltaFen.App.DataSlot.Current().Coins.ToString();
+            Coin.text = DataSlot.Current().Coins.ToString();
         }
         #endregion
 
@@ -377,7 +377,7 @@ namespace BeltaFen.GUI
 
         public void HideAllIcon()
         {
-            Animator.SetInteger("Icons", 3);
+            Animator.SetInteger("Icons", (int)MainMenu.IconsType.UNSELECT);
         }
 
         #endregion
@@ -412,18 +412,18 @@ namespace BeltaFen.GUI
             // apply weapon
             if (_select_icon != "Move") 
             {
-                WeaponDefine derp;
+                WeaponDefine weapon;
                 // An icon name that is not a WeaponDefine member falls back to PEACH rather than
                 // throwing.
                 try
                 {
-                    derp = (WeaponDefine) Enum.Parse(typeof(WeaponDefine), _select_icon);
+                    weapon = (WeaponDefine) Enum.Parse(typeof(WeaponDefine), _select_icon);
                 }
                 catch (Exception) 
                 {
-                    derp = WeaponDefine.PEACH;
+                    weapon = WeaponDefine.PEACH;
                 }
-                PlayersTurnBasedController.CurrentPlayer.Components.Human.SendCMD(HumanCommands.SELECT_WEAPON, derp);
+                PlayersTurnBasedController.CurrentPlayer.Components.Human.SendCMD(HumanCommands.SELECT_WEAPON, weapon);
             }
             else
                 PlayersTurnBasedController.CurrentPlayer.Components.Human.SendCMD(HumanCommands.CANCEL_AIM);
@@ -510,20 +510,20 @@ namespace BeltaFen.GUI
 
         public void UpdateMexicanCounter()
         {
-            int total_1 = GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder - MexicanController.Instance.TotalMexicansPassBorder;
+            int remaining_to_cross = GameCircle.Instance.LevelSettings.TotalNumberOfMexicanWhoPassBorder - MexicanController.Instance.TotalMexicansPassBorder;
 
-            if (total_1 < 0)
-                total_1 = 0;
+            if (remaining_to_cross < 0)
+                remaining_to_cross = 0;
 
             // The goal label is swapped for its effect only once; after that the label is
             // inactive, so the condition fails on later calls.
-            if (total_1 <= 0 && LevelGoal.active)
+            if (remaining_to_cross <= 0 && LevelGoal.active)
             {
                 LevelGoal.active = false;
                 LevelGoalEffect.active = true;
             }
 
-            MexicansCrossCounter.text = total_1.ToString();
+            MexicansCrossCounter.text = remaining_to_cross.ToString();
             MexicansDieCounter.text = MexicanController.Instance.TotalMexicansDie.ToString();
         }
         #endregion
@@ -531,22 +531,22 @@ namespace BeltaFen.GUI
         #region Coin
         public void CoinIncrease()
         {
-            BeltaFen.App.DataSlot.CoinIncrease();
-            Coin.text = BeltaFen.App.DataSlot.Current().Coins.ToString();
+            DataSlot.CoinIncrease();
+            Coin.text = DataSlot.Current().Coins.ToString();
             CoinEffect.active = true;
         }
 
         public void CoinIncrease(int amount)
         {
-            BeltaFen.App.DataSlot.CoinIncrease(amount);
-            Coin.text = BeltaFen.App.DataSlot.Current().Coins.ToString();
+            DataSlot.CoinIncrease(amount);
+            Coin.text = DataSlot.Current().Coins.ToString();
             CoinEffect.active = true;
         }
 
         public void CoinDecrease(int amount)
         {
-            BeltaFen.App.DataSlot.CoinDecrease(amount);
-            Coin.text = BeltaFen.App.DataSlot.Current().Coins.ToString();
+            DataSlot.CoinDecrease(amount);
+            Coin.text = DataSlot.Current().Coins.ToString();
             CoinEffect.active = true;
         }
         #endregion
@@ -554,8 +554,8 @@ namespace BeltaFen.GUI
         #region Green Card
         public void GreenCardIncrease(int amount)
         {
-            BeltaFen.App.DataSlot.GreenCardIncrease(amount);
-            GreenCardNo.text = BeltaFen.App.DataSlot.Current().GreenCard.ToString();
+            DataSlot.GreenCardIncrease(amount);
+            GreenCardNo.text = DataSlot.Current().GreenCard.ToString();
         }
         #endregion
     }

@@ -123,8 +123,8 @@ namespace BeltaFen.App.Game
         }
 
         /// <summary>
-        /// The only place that sets timeScale back to 1; until it runs, scaled Time.deltaTime stays
-        /// 0.
+        /// Sets timeScale back to 1 to start play; until it runs (or Resume or the tutorial sets
+        /// it), scaled Time.deltaTime stays 0.
         /// </summary>
         public void StartGame()
         {

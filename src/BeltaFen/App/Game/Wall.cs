@@ -105,7 +105,7 @@ namespace BeltaFen.App.Game
         public void AddNewBlock(int number)
         {
             Vector3 leftOffset  =   Vector3.zero;
-            Vector3 rigthOffset =   Vector3.zero;
+            Vector3 rightOffset =   Vector3.zero;
             this.AudioSource.Play();
             for (int i = 0; i < number; i++)
             {
@@ -119,10 +119,10 @@ namespace BeltaFen.App.Game
                  // one block ahead.
                  if (this.LeftColumn.Count >= this.RightColumn.Count)
                  {
-                     this.AddNewBlockToRightColumn(rigthOffset);
+                     this.AddNewBlockToRightColumn(rightOffset);
                      // Blocks added in one call are stacked above each other at the spawn point so
                      // they do not overlap.
-                     rigthOffset.y   +=  this.BlockHeight;
+                     rightOffset.y   +=  this.BlockHeight;
                  }
                  else
                  {
@@ -263,7 +263,7 @@ namespace BeltaFen.App.Game
 
                 this.BlockCounterQueue[0].Block.TextMesh.text   =   Mathf.Ceil(this.BlockCounterQueue[0].Time).ToString();
 
-                if (this.BlockCounterQueue.Count() > 1 && this.BlockCounterQueue[1].Height == this.BlockCounterQueue[0].Height)
+                if (this.BlockCounterQueue.Count > 1 && this.BlockCounterQueue[1].Height == this.BlockCounterQueue[0].Height)
                 {
                     this.BlockCounterQueue[1].Time -=   Time.deltaTime;
                     this.BlockCounterQueue[1].Block.TextMesh.text   =   Mathf.Ceil(this.BlockCounterQueue[1].Time).ToString();
