@@ -13,11 +13,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Runs the game as the player does: its scene builders and its typed commands, with a save file of the test's own.
+    /// Runs the game as the player does: its scene builders and its typed commands, with a save file and a PlayFab
+    /// server file of the test's own.
     /// </summary>
     public static class PlayerRun
     {
-        public static string PrefsFile;
+        public static string PrefsFile, ServerFile;
 
         /// <summary>The main menu's map buttons ("Map 1" … "Map 6").</summary>
         public const string Maps = "Canvas/Map Dialog/Scroll View/Viewport/Content";
@@ -25,10 +26,11 @@ namespace Game.Tests
         /// <summary>Player 1's aim area, where a drag aims and fires.</summary>
         public const string P1Aim = "Team 1/Player 1/ClickableArea";
 
-        /// <summary>A first start: an empty save file, then the scene.</summary>
+        /// <summary>A first start: an empty save file and server, then the scene.</summary>
         public static void Start(string scene)
         {
             PrefsFile = Path.Combine(Path.GetTempPath(), "player-tests-" + Path.GetRandomFileName() + ".json");
+            ServerFile = Path.Combine(Path.GetTempPath(), "player-tests-server-" + Path.GetRandomFileName() + ".json");
             // Unity seeds its Random anew on each start; a test starts from one seed, so it plays the same each run.
             typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
             Restart(scene);
@@ -39,6 +41,7 @@ namespace Game.Tests
         {
             Engine.Reset();
             PlayerPrefs.FilePath = PrefsFile;
+            PlayFabClientAPI.FilePath = ServerFile;
             Engine.SceneBuilder = Scenes.Build;
             Engine.LoadScene(scene);
         }

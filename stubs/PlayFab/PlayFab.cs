@@ -1,9 +1,14 @@
-// Stand-in for the PlayFab client SDK (Microsoft's game back-end service; not on this machine): an
-// in-memory service. Accounts by Android device id (the first login makes one), display names,
-// statistics and Facebook links. Calls before login fail. Every answer comes on a later frame through
-// Engine.Later, never inside the call.
+// Stand-in for the PlayFab client SDK (Microsoft's game back-end service; not on this machine): a
+// local service. Accounts by Android device id (the first login makes one), display names,
+// statistics and Facebook links, kept in a JSON file at PlayFabClientAPI.FilePath (env PLAYFAB_PATH, else
+// playfab.json in the current directory), read on the first login (again after FilePath is set) and written
+// on every change. The login itself is not kept. Calls before login fail. Every answer comes on a later
+// frame through Engine.Later, never inside the call.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
 
@@ -19,12 +24,44 @@ namespace PlayFab
         class Account
         {
             public string Id, DisplayName, FacebookToken;
-            public readonly Dictionary<string, int> Statistics = new Dictionary<string, int>();
+            public Dictionary<string, int> Statistics = new Dictionary<string, int>();
         }
 
+        // The file's form: each device's account id, and the accounts.
+        class Saved
+        {
+            public Dictionary<string, string> Devices;
+            public List<Account> Accounts;
+        }
+
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        static string path = Environment.GetEnvironmentVariable("PLAYFAB_PATH") ?? "playfab.json";
+        static bool loaded;
         static readonly Dictionary<string, Account> byDevice = new Dictionary<string, Account>();
         static readonly Dictionary<string, Account> byId = new Dictionary<string, Account>();
         static Account current;
+
+        // Another server: its accounts are read on the next login, and no one is logged in.
+        public static string FilePath { get => path; set { path = value; loaded = false; current = null; } }
+
+        static void Load()
+        {
+            if (loaded) return;
+            byDevice.Clear(); byId.Clear();
+            if (File.Exists(path) && new FileInfo(path).Length > 0)
+            {
+                var saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(path), options);
+                foreach (var a in saved.Accounts) byId[a.Id] = a;
+                foreach (var d in saved.Devices) byDevice[d.Key] = byId[d.Value];
+            }
+            loaded = true;
+        }
+
+        static void Save() => File.WriteAllText(path, JsonSerializer.Serialize(new Saved
+        {
+            Devices = byDevice.ToDictionary(d => d.Key, d => d.Value.Id),
+            Accounts = byId.Values.ToList()
+        }, options));
 
         public static bool IsClientLoggedIn() => current != null;
 
@@ -57,11 +94,13 @@ namespace PlayFab
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
             => Answer(() =>
             {
+                Load();
                 bool created = false;
                 if (!byDevice.TryGetValue(request.AndroidDeviceId, out var a))
                 {
                     a = new Account { Id = (0x5A17E000000000 + byId.Count + 1).ToString("X16") };
                     byDevice[request.AndroidDeviceId] = a; byId[a.Id] = a; created = true;
+                    Save();
                 }
                 current = a;
                 return new LoginResult
@@ -75,6 +114,7 @@ namespace PlayFab
             => AnswerLoggedIn(a =>
             {
                 a.DisplayName = request.DisplayName;
+                Save();
                 return new UpdateUserTitleDisplayNameResult();
             }, resultCallback, errorCallback);
 
@@ -85,6 +125,7 @@ namespace PlayFab
             => AnswerLoggedIn(a =>
             {
                 foreach (var u in request.Statistics) a.Statistics[u.StatisticName] = u.Value;
+                Save();
                 return new UpdatePlayerStatisticsResult();
             }, resultCallback, errorCallback);
 
@@ -95,6 +136,7 @@ namespace PlayFab
                 foreach (var other in byId.Values)
                     if (other != a && other.FacebookToken == request.AccessToken) other.FacebookToken = null;
                 a.FacebookToken = request.AccessToken;
+                Save();
                 return new LinkFacebookAccountResult();
             }, resultCallback, errorCallback);
 
@@ -103,6 +145,7 @@ namespace PlayFab
             {
                 if (a.FacebookToken == null) throw new Failure("No Facebook account is linked");
                 a.FacebookToken = null;
+                Save();
                 return new UnlinkFacebookAccountResult();
             }, resultCallback, errorCallback);
     }
