@@ -7,7 +7,6 @@ using BeltaFen.App;
 using BeltaFen.App.Game;
 using BeltaFen.PlayFab;
 using Player;
-using PlayFab;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.PlayerRun;
@@ -22,8 +21,6 @@ namespace Game.Tests
     {
         const string MapElement = "GUI/Map GUI/Scroll View/Viewport/Content/Map Element";
         static readonly string[] TrumpWeapons = { "Trump Bullet Bazooka", "Trump Bullet Bomb", "Trump Cluster Bomb" };
-
-        public LevelEndTests() => PlayFabClientAPI.ForgetAllCredentials();
 
         static GameObject Donald => Commands.Find("Team 2/Donald");
 

@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using BeltaFen.App;
 using BeltaFen.PlayFab;
 using PlayFab;
@@ -19,16 +17,6 @@ namespace Game.Tests
     {
         const string FacebookToggle = "Canvas/Settings Dialog/Facebook";
 
-        public OnlineTests()
-        {
-            PlayFabClientAPI.ForgetAllCredentials();
-        }
-
-        // The PlayFab stand-in's server state, reset through its private field (it has no member for this, and the
-        // game needs none): a device it has not seen.
-        static void DeviceUnknownToTheServer() =>
-            ((IDictionary)typeof(PlayFabClientAPI).GetField("byDevice", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-
         static List<string> RecordLoginEvents()
         {
             var events = new List<string>();
@@ -40,9 +28,8 @@ namespace Game.Tests
         [Fact]
         public void ANewAccountIsNamedNewPlayerBeforeTheLoginCompletes()
         {
-            DeviceUnknownToTheServer();
             UserProfile.DisplayName = null;
-            PlayerRun.Start("Main Menu");
+            PlayerRun.Start("Main Menu");   // an empty server: a device it has not seen
             var events = RecordLoginEvents();
 
             PlayerRun.Do("wait 0.1");
